@@ -1,7 +1,5 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
-using MailExaminerCommon;
-using log4net;
 using System.Windows.Forms;
 
 namespace TORTEZA.MessagingHelper

@@ -4,24 +4,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using TORTEZA.Common.SysUICommon.StringConstants;
-using TORTEZA.PublicFolder;
 using TORTEZA.Reader;
-using TORTEZA.Reader.PublicFolder;
-using TORTEZA.SysCommon;
-using TORTEZA.SysFramework.PublicFolder;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.SysWriterCommon;
 using TORTEZA.Writer;
 using TORTEZA.Writer.MailboxWriter;
-using RalteVik.NonUI;
 #endregion
 
 
 using SubjectHashInfo =
     System.Collections.Generic.Dictionary<TORTEZA.SysMessagingItems.GenericItemID, TORTEZA.SysMessagingItems.GenericMessageItem>
    ;
-using FrmHelper = TORTEZA.Common.SysUICommon.UseFullFormHelper.UsefulFormHelper;
 using Thread = System.Threading.Thread;
 using CreateParams = TORTEZA.Writer.CreateParams;
 using System.Windows.Forms.VisualStyles;

@@ -8,6 +8,7 @@ using TORTEZA.Reader;
 using TORTEZA.SysMessagingItems;
 using Logger;
 using TORTEZA.MessagingHelper;
+using CreateParams = TORTEZA.Writer.CreateParams;
 
 namespace RalteVik
 {

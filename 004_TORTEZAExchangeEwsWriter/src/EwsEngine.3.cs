@@ -4,6 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 
 using Independentsoft.Exchange;
 using DayOfWeek = Independentsoft.Exchange.DayOfWeek;
+using Recurrence = Independentsoft.Exchange.Recurrence;
 
 using System.Windows.Forms;
 

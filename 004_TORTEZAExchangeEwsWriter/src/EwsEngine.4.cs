@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Independentsoft.Exchange;
-using TORTEZA.Logger;
-using TORTEZA.MigrationKit;
 using TORTEZA.MessagingHelper;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.SysExportersProvider;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
@@ -24,18 +21,18 @@ namespace TORTEZA.ExchangeEwsWriter
              // caller's argument acts as the fallback month.
              switch (p_sysAppointmentItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum)
              {
-                 case Months.Apr: p_month = Month.April; break;
-                 case Months.Aug: p_month = Month.August; break;
-                 case Months.Dec: p_month = Month.December; break;
-                 case Months.Feb: p_month = Month.February; break;
-                 case Months.Jan: p_month = Month.January; break;
-                 case Months.Jul: p_month = Month.July; break;
-                 case Months.Jun: p_month = Month.June; break;
-                 case Months.Mar: p_month = Month.March; break;
-                 case Months.May: p_month = Month.May; break;
-                 case Months.Nov: p_month = Month.November; break;
-                 case Months.Oct: p_month = Month.October; break;
-                 case Months.Sep: p_month = Month.September; break;
+                 case Months.APR: p_month = Month.April; break;
+                 case Months.AUG: p_month = Month.August; break;
+                 case Months.DEC: p_month = Month.December; break;
+                 case Months.FEB: p_month = Month.February; break;
+                 case Months.JAN: p_month = Month.January; break;
+                 case Months.JUL: p_month = Month.July; break;
+                 case Months.JUN: p_month = Month.June; break;
+                 case Months.MAR: p_month = Month.March; break;
+                 case Months.MAY: p_month = Month.May; break;
+                 case Months.NOV: p_month = Month.November; break;
+                 case Months.OCT: p_month = Month.October; break;
+                 case Months.SEP: p_month = Month.September; break;
              }
              return p_month;
          }
@@ -60,7 +57,7 @@ namespace TORTEZA.ExchangeEwsWriter
                      // For weekly patterns, exactly 7, 5 or 2 tokens collapse to Day, Weekday or
                      // WeekendDay. The token values are not checked, so any two days count as a
                      // weekend.
-                     if (p_recurrence.m_RecurrencePattern == RecType.Weekly)
+                     if (p_recurrence.m_RecurrencePattern == RecType.REC_TYPE_WEEKLY)
                      {
                          if (size == 7) { list.Add(DayOfWeek.Day); return list; }
                          else if (size == 5) { list.Add(DayOfWeek.Weekday); return list; }

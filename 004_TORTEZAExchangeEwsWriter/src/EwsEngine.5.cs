@@ -4,10 +4,8 @@ using System.Threading;
 using System.Windows.Forms;
 using Independentsoft.Exchange;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.IMailboxWriter;
 using System.Runtime.CompilerServices;
 using System.Collections;
-using ADExchangeManager;
 using System.Globalization;
 using TORTEZA.MessagingHelper;
 namespace TORTEZA.ExchangeEwsWriter
@@ -229,7 +227,7 @@ namespace TORTEZA.ExchangeEwsWriter
             {
                 switch (p_sysTaskItem.ObjectRecurrence.m_RecurrencePattern)
                 {
-                    case RecType.Daily:
+                    case RecType.REC_TYPE_DAILY:
                         rec.Pattern = new DailyRecurrencePattern(p_sysTaskItem.ObjectRecurrence.DailyRecurrence.Interval);
                         // NoEndDate combined with a positive Occurrence still produces a numbered
                         // range. The occurrence count takes precedence over the flag.
@@ -248,7 +246,7 @@ namespace TORTEZA.ExchangeEwsWriter
                             if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue) rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                         }
                         break;
-                    case RecType.Weekly:
+                    case RecType.REC_TYPE_WEEKLY:
                         dayofweek = getWeekDays(p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.WeekDays, p_sysTaskItem.ObjectRecurrence);
                         rec.Pattern = new WeeklyRecurrencePattern(p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Interval, dayofweek);
                         if (p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.NoEndDate)
@@ -279,8 +277,8 @@ namespace TORTEZA.ExchangeEwsWriter
                                 rec.Range = new NoEndRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
                         }
                         break;
-                    case RecType.Monthly:
-                        if (p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.RecSubType == RecSubType.Absolute)
+                    case RecType.REC_TYPE_MONTHLY:
+                        if (p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.RecSubType == RecSubType.SUB_TYPE_ONE)
                         {
                             rec.Pattern = new AbsoluteMonthlyRecurrencePattern(p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.Interval, int.Parse(p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.DayOfMonth));
                         }
@@ -350,8 +348,8 @@ namespace TORTEZA.ExchangeEwsWriter
                                 rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                         }
                         break;
-                    case RecType.Yearly:
-                        if (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.RecSubType == RecSubType.Absolute)
+                    case RecType.REC_TYPE_YEARLY:
+                        if (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.RecSubType == RecSubType.SUB_TYPE_ONE)
                         {
                             month = setMonthForTask(p_sysTaskItem, month);
                             rec.Pattern = new AbsoluteYearlyRecurrencePattern(month, int.Parse(p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.DayOfMonth));

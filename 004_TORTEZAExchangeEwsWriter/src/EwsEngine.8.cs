@@ -5,14 +5,10 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 using System.DirectoryServices.ActiveDirectory;
 using System.Windows;
-using TORTEZA.IMailboxWriter;
-using TORTEZA.ADExchangeManager;
 using Logger;
-using ChilkatNet;
 using System.IO;
 using System.Text;
 
-using TORTEZA.SysWriterCommon;
 using TORTEZA.MessagingHelper;
 using Microsoft.Win32;
 using System.Windows.Forms;  

@@ -14,10 +14,11 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using TORTEZA.Writer.SysWriterCommon;
+using Folder = Independentsoft.Exchange.Folder;
 
 namespace TORTEZA.ExchangeEwsWriter
 {
-    class EwsEngine
+    partial class EwsEngine
     {
         private String m_tempPath = null;
         string pattern = "";
