@@ -337,7 +337,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     string domainAndUsername = null;
                     m_objLogFile.LogError("EwsEngine", "->getUserSMTPAddress(): +  second Try ", "");
                     DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
-                    DirectorySearcher m_searcher = new DirectorySearcher(m_directoryEntry,"(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(f_userSAM) + "))", null, System.DirectoryServices.SearchScope.Subtree);
+                    DirectorySearcher m_searcher = new DirectorySearcher(m_directoryEntry,"(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(f_userSAM) + "))", new string[0], System.DirectoryServices.SearchScope.Subtree);
                     SearchResult result = m_searcher.FindOne();
                         DirectoryEntry entry = result.GetDirectoryEntry();
                   
