@@ -15,6 +15,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using TORTEZA.Writer.SysWriterCommon;
 using Folder = Independentsoft.Exchange.Folder;
+using DayOfWeek = Independentsoft.Exchange.DayOfWeek;
 
 namespace TORTEZA.ExchangeEwsWriter
 {
