@@ -426,7 +426,7 @@ namespace RalteVik
                                     }
                                 }
                             }
-                      
+                        }
                               // For PST the flag follows the result of AddItem. For Office 365 it
                               // is true only if the size, date and connection checks all passed
                               // and the upload succeeded.
@@ -466,7 +466,6 @@ namespace RalteVik
                                      UpdateColumnStatus(fm_counter, m_UniqueId, 0,mailObject.AbsoluteFilePath
                                          );
                              }
-                         }
                     }
                     else
                     {

@@ -42,6 +42,9 @@ namespace TORTEZA.ExchangeEwsWriter
         {
             ItemInfo objItemInfo = new ItemInfo();
             FolderId objFolderId = m_objEngine.getFolderID(p_objFolder.m_folderPath);
+            // ExportCalender does not add the folder first, so a folder not known yet is added here.
+            if (objFolderId == null && m_objEngine.AddFolder(p_objFolder))
+                objFolderId = m_objEngine.getFolderID(p_objFolder.m_folderPath);
             return m_objEngine.addItem(objFolderId, p_objCreateParams.objGenericMsgItem, ref objItemInfo);
         }
     }
