@@ -62,6 +62,7 @@ namespace Tests
 
             Assert.False(new Office365EWSWriter(store.TempPath, "", store.Log).LogOn(Store.Credentials("", "wrong", true)));
             Assert.False(new Office365EWSWriter(store.TempPath, "", store.Log).LogOn(Store.Credentials("", "wrong", false)));
+            Assert.Contains("(401) Unauthorized", File.ReadAllText(Path.Combine(store.TempPath, "test.log")));
         }
 
         [Fact]

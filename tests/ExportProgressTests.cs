@@ -115,10 +115,7 @@ namespace Tests
             ExportProgress progress = MailboxScreen(Example, Store.AdminPassword).CreateExport();
             progress.Show();
             for (int i = 0; i < 600 && !Status(progress).StartsWith("Export finished"); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
+                Pump(50);
             Assert.Equal("Export finished: 15 exported, 0 failed.", Status(progress));
             progress.Close();
 
@@ -221,29 +218,34 @@ namespace Tests
             Assert.Equal("Export finished: 10 exported, 0 failed.", Status(progress));
         }
 
+        private static void Pump(int p_intMilliseconds)
+        {
+            for (int i = 0; i < p_intMilliseconds / 50; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
         [Fact]
         public void PauseHoldsTheReaderUntilResume()
         {
-            string source = Source(Models.Readers.PFC, Contact("One"), Contact("Two"), Contact("Three"));
-            string destination = Store.NewDir("pst");
-            ExportProgress progress = PstScreen(source, destination).CreateExport();
+            string source = Source(Models.Readers.PFC, Enumerable.Range(1, 6).Select(i => (GenericMessageItem)Contact("Contact " + i)).ToArray());
+            string contacts = Path.Combine(Store.NewDir("pst"), "Backup", "Contacts");
+            ExportProgress progress = PstScreen(source, Path.GetDirectoryName(Path.GetDirectoryName(contacts))).CreateExport();
             progress.Show();
             Button pause = progress.Controls.OfType<Button>().First(b => b.Text == "Pause");
             pause.PerformClick();
-            for (int i = 0; i < 20; i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.Single(Directory.GetFiles(Path.Combine(destination, "Backup", "Contacts")));
+            Pump(500);
+            int held = Directory.GetFiles(contacts).Length;
+            Pump(1000);
+            Assert.Equal(held, Directory.GetFiles(contacts).Length);
+            Assert.True(held < 6);
             Assert.Equal("Resume", pause.Text);
             pause.PerformClick();
-            for (int i = 0; i < 200 && !Status(progress).StartsWith("Export finished"); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.Equal("Export finished: 3 exported, 0 failed.", Status(progress));
+            for (int i = 0; i < 100 && !Status(progress).StartsWith("Export finished"); i++)
+                Pump(50);
+            Assert.Equal("Export finished: 6 exported, 0 failed.", Status(progress));
             progress.Close();
         }
     }

@@ -26,7 +26,7 @@ namespace Tests
         public Store()
         {
             File.WriteAllText(Path.Combine(Root, "accounts.txt"),
-                "admin " + AdminPassword + " admin@contoso.test\njdoe jd-pass jdoe@contoso.test\nasmith as-pass asmith@contoso.test\n");
+                "admin " + AdminPassword + " admin@contoso.test\ncn=admin secret admin@contoso.test\njdoe jd-pass jdoe@contoso.test\nasmith as-pass asmith@contoso.test\n");
             Environment.SetEnvironmentVariable("EWS_STORE", Root);
             Log = new ExceptionLogger(Path.Combine(TempPath, "test.log"));
         }
