@@ -60,6 +60,8 @@ namespace Tests
             Assert.True(Store.Add(own, Store.Folder("\\Inbox", FolderType.Inbox), NewMail("For admin")));
             store.ItemFile("admin@contoso.test", "Inbox", "For admin");
 
+            Assert.True(new EwsEngine(store.TempPath, true).LoginO365MailBox(Store.Credentials("", Store.AdminPassword, true), true));
+
             Assert.False(new Office365EWSWriter(store.TempPath, "", store.Log).LogOn(Store.Credentials("", "wrong", true)));
             Assert.False(new Office365EWSWriter(store.TempPath, "", store.Log).LogOn(Store.Credentials("", "wrong", false)));
             Assert.Contains("(401) Unauthorized", File.ReadAllText(Path.Combine(store.TempPath, "test.log")));
@@ -102,6 +104,13 @@ namespace Tests
             MimeKit.MimeMessage message = MimeKit.MimeMessage.Load(eml);
             Assert.Equal("report.txt", message.Attachments.Single().ContentDisposition.FileName);
             Assert.False(File.Exists(mail.m_strEMLFilePath));
+
+            // An EML file that does not parse gives way to the mail's own fields.
+            Mail broken = NewMail("Broken EML");
+            broken.m_strEMLFilePath = Path.Combine(store.TempPath, "broken.eml");
+            File.WriteAllText(broken.m_strEMLFilePath, "");
+            Assert.True(Store.Add(store.Writer(), Store.Folder("\\Inbox", FolderType.Inbox), broken));
+            Assert.Contains("Figures attached.", store.ItemText("jdoe@contoso.test", "Inbox", "Broken EML"));
         }
 
         [Fact]
@@ -116,6 +125,14 @@ namespace Tests
             Assert.Contains("Figures attached.", text);
             Assert.Contains("HTML", text);
             Assert.Equal("Revenue up 4%.", File.ReadAllText(Path.Combine(Path.ChangeExtension(Path.ChangeExtension(file, null), ".attachments"), "report.txt")));
+
+            Mail encoded = NewMail("Encoded");
+            encoded.ByteArrHtmlBody = System.Text.Encoding.UTF8.GetBytes("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" /></head><body>Gr\u00fc\u00dfe</body></html>");
+            encoded.TransportMessageHeader = "X-Original-Subject: =?utf-8?B?R3LDvMOfZQ==?=\r\n";
+            Assert.True(Store.Add(store.Writer(), Store.Folder("\\Inbox", FolderType.Inbox), encoded));
+            string encodedText = store.ItemText("jdoe@contoso.test", "Inbox", "Encoded");
+            Assert.Contains("Gr\u00fc\u00dfe", encodedText);
+            Assert.Contains("=?utf-8?B?R3LDvMOfZQ==?=", encodedText);
         }
 
         private static AppointmentItem Appointment(string p_strSubject, Recurrence p_objRecurrence)
@@ -155,8 +172,13 @@ namespace Tests
             monthly.MonthlyRecurrence = new MonthlyRecurrence { Interval = 1, RecSubType = RecSubType.SUB_TYPE_TWO, Week_Day = "2.3;4", NoEndDate = true };
             Recurrence yearly = Recurring(RecType.REC_TYPE_YEARLY);
             yearly.YearlyRecurrence = new YearlyRecurrence { RecSubType = RecSubType.SUB_TYPE_ONE, MonthOfYearEnum = Months.APR, DayOfMonth = "15", EndBy = true };
-            foreach (var pair in new[] { Tuple.Create("Daily", daily), Tuple.Create("Weekly", weekly), Tuple.Create("Monthly", monthly), Tuple.Create("Yearly", yearly) })
+            Recurrence twice = Recurring(RecType.REC_TYPE_WEEKLY);
+            twice.WeeklyRecurrence = new WeeklyRecurrence { Interval = 1, WeekDays = "1;3" };
+            foreach (var pair in new[] { Tuple.Create("Daily", daily), Tuple.Create("Weekly", weekly), Tuple.Create("Monthly", monthly), Tuple.Create("Yearly", yearly), Tuple.Create("Twice weekly", twice) })
                 Assert.True(Store.Add(writer, calendar, Appointment(pair.Item1, pair.Item2)));
+            AppointmentItem london = Appointment("London", null);
+            london.TimeZone = "Greenwich Mean Time : Dublin, Edinburgh, Lisbon, London";
+            Assert.True(Store.Add(writer, calendar, london));
 
             string text = store.ItemText("jdoe@contoso.test", "Calendar", "Daily");
             Assert.Contains("Daily interval=2", text);
@@ -168,6 +190,8 @@ namespace Tests
             Assert.Contains("Wednesday,Thursday", monthlyText);
             Assert.Contains("Second", monthlyText);
             Assert.Contains("April", store.ItemText("jdoe@contoso.test", "Calendar", "Yearly"));
+            Assert.Contains("Weekly interval=1 days=Monday,Wednesday", store.ItemText("jdoe@contoso.test", "Calendar", "Twice weekly"));
+            Assert.Contains("Europe/London", store.ItemText("jdoe@contoso.test", "Calendar", "London"));
         }
 
         [Fact]
@@ -197,7 +221,7 @@ namespace Tests
         public void ContactLandsWithItsFields()
         {
             Store store = new Store();
-            ContactItem contact = new ContactItem { m_objIPMClassType = IPMClassType.IPM_Contacts, Subject = "Bob Stone", FirstName = "Bob", LastName = "Stone", Email1Address = "bob@example.test", CompanyName = "Example Ltd", MobileTelephoneNumber = "+1 555 0100", Gender = 1 };
+            ContactItem contact = new ContactItem { m_objIPMClassType = IPMClassType.IPM_Contacts, Subject = "Bob Stone", FirstName = "Bob", LastName = "Stone", Email1Address = "bob@example.test", CompanyName = "Example Ltd", MobileTelephoneNumber = "+1 555 0100", Gender = 1, FlagStatus = 2, FlagDueBy = Day };
             Assert.True(Store.Add(store.Writer(), Store.Folder("\\Contacts", FolderType.Contacts), contact));
             string text = store.ItemText("jdoe@contoso.test", "Contacts", "Bob Stone");
             Assert.Contains("Stone", text);
@@ -205,6 +229,7 @@ namespace Tests
             Assert.Contains("Example Ltd", text);
             Assert.Contains("+1 555 0100", text);
             Assert.Contains("Male", text);
+            Assert.Contains("Flag: Flagged, due 2024-03-04 09:30:00", text);
         }
 
         [Fact]
@@ -220,6 +245,11 @@ namespace Tests
             Assert.Contains("days=Weekday", text);
             Assert.Contains("WaitingForOthers", text);
             Assert.Contains("40", text);
+
+            // A start on the due date is not sent; a NUL inside the subject is cleaned out.
+            TaskItem sameDay = new TaskItem { m_objIPMClassType = IPMClassType.IPM_Task, Subject = "Pay\0rent", StartDate = Day.Date, DueDate = Day.Date };
+            Assert.True(Store.Add(store.Writer(), Store.Folder("\\Tasks", FolderType.Task), sameDay));
+            Assert.DoesNotContain("\nStartDate:", store.ItemText("jdoe@contoso.test", "Tasks", "Payrent"));
         }
 
         [Fact]

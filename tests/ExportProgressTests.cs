@@ -153,6 +153,25 @@ namespace Tests
             Assert.Contains("Team meeting", string.Concat(Directory.GetFiles(Path.Combine(backup, "Calendar")).Select(File.ReadAllText)));
         }
 
+        private class RefusingWriter : TORTEZA.Writer.IWriter
+        {
+            public bool AddItem(Folder p_objFolder, TORTEZA.Writer.CreateParams p_objCreateParams)
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void ItemsThePstWriterRefusesAreCountedAsFailed()
+        {
+            ExportProgress.Reader = Models.Readers.OLM;
+            ExportProgress.Writer = Models.Writers.PST;
+            ExportProgress progress = new ExportProgress(new DestinationForm(Example), new RefusingWriter(), null);
+            progress.DestinationFolderPath = Store.NewDir("pst");
+            progress.RunExport();
+            Assert.Equal("Export finished: 0 exported, 15 failed.", Status(progress));
+        }
+
         [Fact]
         public void ReportColumnsFollowTheReportType()
         {
@@ -165,8 +184,7 @@ namespace Tests
             ApplicationSettingInfo.ReportTypeInfo = ReportType.SingleTier;
             ExportProgress single = PstScreen(Example, Store.NewDir("pst")).CreateExport();
             single.RunExport();
-            // The single-tier total leaves notes out.
-            Assert.Equal(new object[] { "source.xml", 13, null }, Enumerable.Range(0, 3).Select(c => Cell(single, c)).ToArray());
+            Assert.Equal(new object[] { "source.xml", 15, null }, Enumerable.Range(0, 3).Select(c => Cell(single, c)).ToArray());
         }
 
         [Fact]

@@ -62,7 +62,7 @@ namespace TORTEZA.SysMessagingItems
             set { m_strTypeDescription = value; }
         }
         /// <summary>
-        /// Companies separated by ':' or ' '
+        /// Companies separated by ':'
         /// </summary>
         public string Companies
         {

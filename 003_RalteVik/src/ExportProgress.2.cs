@@ -118,10 +118,8 @@ namespace RalteVik
                     {
                         if (Writer == Models.Writers.PST)
                         {
-                            // The PST writer returns no result, so any call that does not throw
-                            // counts as a success; a throw skips straight to the outer catch and
-                            // nothing is counted.
-                            m_IWriterObj.AddItem(folderObj, writerParams); successStatus = true;
+                            // The PST writer's result decides success; a throw counts as a failure.
+                            successStatus = AddPstItem(folderObj, writerParams);
                         }
                         else if (Writer == Models.Writers.Office365EWSWriter)
                         {
@@ -168,9 +166,8 @@ namespace RalteVik
                             // the contact count, in a different column index per type.
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                // The single-tier total sums messages, calendar, contacts, tasks
-                                // and journal; notes are not part of this sum.
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                // The single-tier total sums every item kind.
+                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -188,7 +185,7 @@ namespace RalteVik
                             DEMO_fcontc_counter = DEMO_fcontc_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 // Failed items pass their source path so the report can list which
                                 // item failed; successes pass null.
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, contactObject.AbsoluteFilePath);
@@ -206,7 +203,7 @@ namespace RalteVik
                         fcontc_counter = fcontc_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, contactObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -219,7 +216,7 @@ namespace RalteVik
                 // items do not move it.
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     // CalculatePercentage_Filewise turns the running success count into the bar
                     // position.
                     updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
@@ -229,8 +226,8 @@ namespace RalteVik
             }
             catch (Exception ex)
             {
-                // Any exception, including one from the writer, is logged and swallowed so the
-                // export loop goes on with the next item.
+                // Any exception is logged and swallowed so the export loop goes on with the next
+                // item.
                 m_LogObj.LogError("Export_Progress", "ExportContact", ex);
             }
         }
@@ -316,7 +313,7 @@ namespace RalteVik
                     {
                         if (Writer == Models.Writers.PST)
                         {
-                            m_IWriterObj.AddItem(folderObj, writerParams); successStatus = true;
+                            successStatus = AddPstItem(folderObj, writerParams);
                         }
                         else if (Writer == Models.Writers.Office365EWSWriter)
                         {
@@ -351,10 +348,7 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                // This single-tier total leaves out snotes_counter, while the
-                                // progress total further down includes it, so the status column
-                                // and the bar can differ once notes succeed.
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -374,8 +368,6 @@ namespace RalteVik
                             DEMO_fnotes_counter = DEMO_fnotes_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                // The single-tier failure total for notes includes fnotes_counter,
-                                // unlike the totals built in the contact and task methods.
                                 updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, noteObject.AbsoluteFilePath);
                             }
@@ -498,7 +490,7 @@ namespace RalteVik
                     {
                         if (Writer == Models.Writers.PST)
                         {
-                            m_IWriterObj.AddItem(folderObj, writerParams); successStatus = true;
+                            successStatus = AddPstItem(folderObj, writerParams);
                         }
                         else if (Writer == Models.Writers.Office365EWSWriter)
                         {
@@ -533,8 +525,8 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                // Tasks use the same single-tier total as contacts, without notes.
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                // Tasks use the same single-tier total as contacts.
+                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -554,7 +546,7 @@ namespace RalteVik
                             DEMO_ftsk_counter = DEMO_ftsk_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, taskObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -571,7 +563,7 @@ namespace RalteVik
                         DEMO_ftsk_counter = DEMO_ftsk_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, taskObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -582,7 +574,7 @@ namespace RalteVik
                 }
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
                     UpdateProgressbar(updateProcessBarPer);
                 }

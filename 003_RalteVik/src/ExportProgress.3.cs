@@ -178,6 +178,22 @@ namespace RalteVik
         }
 
         /// <summary>
+        /// Adds the item to the PST writer; false when the writer refuses it or throws.
+        /// </summary>
+        private bool AddPstItem(Folder p_objFolder, CreateParams p_objCreateParams)
+        {
+            try
+            {
+                return m_IWriterObj.AddItem(p_objFolder, p_objCreateParams);
+            }
+            catch (Exception ex)
+            {
+                m_LogObj.LogError("Export_Progress", "AddPstItem", ex);
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Share of the source's items that p_intExportedItems are, in percent.
         /// </summary>
         private float CalculatePercentage_Filewise(int p_intExportedItems)
@@ -332,7 +348,7 @@ namespace RalteVik
                     {
                         if (Writer == Models.Writers.PST)
                         {
-                            m_IWriterObj.AddItem(folderObj, writerParams); successStatus = true;
+                            successStatus = AddPstItem(folderObj, writerParams);
                         }
                         else if (Writer == Models.Writers.Office365EWSWriter)
                         {
@@ -367,7 +383,7 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -385,7 +401,7 @@ namespace RalteVik
                             DEMO_fjournl_counter = DEMO_fjournl_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, journalObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -400,7 +416,7 @@ namespace RalteVik
                         DEMO_fjournl_counter = DEMO_fjournl_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, journalObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -411,7 +427,7 @@ namespace RalteVik
                 }
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
                     UpdateProgressbar(updateProcessBarPer);
                 }
@@ -499,7 +515,7 @@ namespace RalteVik
                     {
                         if (Writer == Models.Writers.PST)
                         {
-                            m_IWriterObj.AddItem(folderObj, writerParams); successStatus = true;
+                            successStatus = AddPstItem(folderObj, writerParams);
                         }
                         else if (Writer == Models.Writers.Office365EWSWriter)
                         {
@@ -534,7 +550,7 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -552,7 +568,7 @@ namespace RalteVik
                             DEMO_fcontc_counter = DEMO_fcontc_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, distListObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -567,7 +583,7 @@ namespace RalteVik
                         DEMO_fcontc_counter = DEMO_fcontc_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, distListObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
@@ -578,7 +594,7 @@ namespace RalteVik
                 }
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
                     UpdateProgressbar(updateProcessBarPer);
                 }

@@ -349,7 +349,7 @@ namespace RalteVik
                     {
                         if (ExportProgress.Writer == RalteVik.Models.Writers.PST)
                         {
-                            if (m_IWriterObj.AddItem(f_objFolder, ObjCreateParams))
+                            if (AddPstItem(f_objFolder, ObjCreateParams))
                                 f_isSuccessInAddingItem = true;
                         }
                         else if (ExportProgress.Writer == RalteVik.Models.Writers.Office365EWSWriter)
@@ -438,9 +438,8 @@ namespace RalteVik
                                  if(ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                                  {
                                      // In the single-tier report, one running total of successes
-                                     // across mail, calendar, contact, task and journal items is
-                                     // shown.
-                                     int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                     // across every item kind is shown.
+                                     int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                      UpdateColumnStatus(totalExportedItems, m_UniqueId, 1, null);
                                  }
                                  else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
@@ -455,9 +454,9 @@ namespace RalteVik
                                  DEMO_fm_counter++;//#1587
                                  if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                                  {
-                                     // Failures are totalled across the same five item kinds as
-                                     // the successes.
-                                     int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                                     // Failures are totalled across the same item kinds as the
+                                     // successes.
+                                     int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                      UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, mailObject.AbsoluteFilePath);
                                  }
                                  else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
@@ -475,7 +474,7 @@ namespace RalteVik
                         DEMO_fm_counter++;//#1587
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                         {
-                            int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                            int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, mailObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
@@ -489,7 +488,7 @@ namespace RalteVik
                     // successes.
                     if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                     {
-                        int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                        int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                         float percentage = CalculatePercentage_Filewise(totalExportedItems);
                         UpdateProgressbar(percentage);
                     }
@@ -618,8 +617,8 @@ namespace RalteVik
                     {
                         if (ExportProgress.Writer == RalteVik.Models.Writers.PST)
                         {
-                            m_IWriterObj.AddItem(f_objFolder, ObjCreateParams);
-                            f_isSuccessInAddingItem = true;
+                            if (AddPstItem(f_objFolder, ObjCreateParams))
+                                f_isSuccessInAddingItem = true;
                         }
                         else if (ExportProgress.Writer == RalteVik.Models.Writers.Office365EWSWriter)
                         {
@@ -654,7 +653,7 @@ namespace RalteVik
                                 m_DemoCounter++;//#16237
                                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                                 {
-                                    int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                                    int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                     UpdateColumnStatus(totalExportedItems, m_UniqueId, 1, null);
                                 }
                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
@@ -668,7 +667,7 @@ namespace RalteVik
                             DEMO_fcal_counter++;//#1587
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                             {
-                                int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                                int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, calendarObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
@@ -683,7 +682,7 @@ namespace RalteVik
                         DEMO_fcal_counter++;//#1587
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                         {
-                            int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter;
+                            int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, calendarObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
@@ -697,7 +696,7 @@ namespace RalteVik
                 // stopped the export.
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
                 {
-                    int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter;
+                    int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     float percentage = CalculatePercentage_Filewise(totalExportedItems);
                     UpdateProgressbar(percentage);
                 }

@@ -58,7 +58,7 @@ namespace TORTEZA.ExchangeEwsWriter
 
                                     // LoadEml returns null when loading throws, and returns a
                                     // message with isEMLloaded still false when the mail has no
-                                    // EML path; both cases fall through to
+                                    // EML path or its file does not load; both cases fall through to
                                     // convertGenericMessageToMessage.
                                     msg = LoadEml(tempMsg, ref isEMLloaded);
 
@@ -219,7 +219,7 @@ namespace TORTEZA.ExchangeEwsWriter
         /// <summary>
         /// Builds an EWS message from the mail's EML file, regenerating the file first when the
         /// path is set but the file is missing, then overlays the mail's own properties on the
-        /// MIME-derived message. f_bIsEMLLoaded is set true only after the file loads. Returns null
+        /// MIME-derived message. f_bIsEMLLoaded is set true only when the file loads. Returns null
         /// if anything throws.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -241,8 +241,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         m.convertEmailItemToEml(ref f_tempMail, f_tempMail.m_strEMLFilePath, m_tempPath);
                     }
 
-                    ML.LoadEml(f_tempMail.m_strEMLFilePath);
-                    f_bIsEMLLoaded = true;
+                    f_bIsEMLLoaded = ML.LoadEml(f_tempMail.m_strEMLFilePath);
                 }
 
                 // With no EML path, ML stays a new empty email, so the message is built from its
@@ -480,8 +479,8 @@ namespace TORTEZA.ExchangeEwsWriter
 
         /// <summary>
         /// Same construction as LoadEml but with fewer overlays: no subject, recipients, sender or
-        /// categories. The EML file is left in place, and any exception is swallowed, giving null
-        /// or a partly built message without a log entry.
+        /// categories. The EML file is left in place, and any exception is logged and swallowed,
+        /// giving null or a partly built message.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private Message LoadEmlFromFile(TORTEZA.SysMessagingItems.Mail f_tempMail)
@@ -590,8 +589,9 @@ namespace TORTEZA.ExchangeEwsWriter
                 }
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
+                m_objLogFile.LogError("EwsEngine", "LoadEmlFromFile", ex.Message);
             }
             return msg;
         }

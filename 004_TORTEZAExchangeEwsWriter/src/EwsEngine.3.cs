@@ -69,12 +69,10 @@ namespace TORTEZA.ExchangeEwsWriter
                         else
                         {
                             // Last resort: the RichTextBox parses the RTF and yields its plain
-                            // text. That text is still tagged as HTML, so line breaks from the RTF
-                            // are not kept as markup.
-                            System.Windows.Forms.RichTextBox objrtf = new RichTextBox();
+                            // text, sent as plain text.
+                            using System.Windows.Forms.RichTextBox objrtf = new RichTextBox();
                             objrtf.Rtf = p_sysAppointmentItem.RTFBody;
-                            appt.Body = new Independentsoft.Exchange.Body(objrtf.Text, BodyType.HTML);
-                            objrtf.Dispose();
+                            appt.Body = new Independentsoft.Exchange.Body(objrtf.Text);
                         }
                         
                     }
@@ -176,7 +174,7 @@ namespace TORTEZA.ExchangeEwsWriter
                 }
                 else
                 {
-                    if (m_services.RequestServerVersion != RequestServerVersion.Exchange2007 || m_services.RequestServerVersion != RequestServerVersion.Exchange2007_SP1)
+                    if (m_services.RequestServerVersion != RequestServerVersion.Exchange2007 && m_services.RequestServerVersion != RequestServerVersion.Exchange2007_SP1)
                         appt.MeetingTimeZone = new Independentsoft.Exchange.TimeZone(StandardTimeZone.UTC);
                 }
 
@@ -297,6 +295,7 @@ namespace TORTEZA.ExchangeEwsWriter
                             flag.Status = FlagStatus.NotFlagged;
                             break;
                     }
+                    appt.Flag = flag;
                 }
 
                 if (p_sysAppointmentItem.OptionalAttendees != null)

@@ -54,14 +54,13 @@ namespace TORTEZA.ExchangeEwsWriter
                  if (occurDays != null)
                  {
                      int size = occurDays.Length;
-                     // For weekly patterns, exactly 7, 5 or 2 tokens collapse to Day, Weekday or
-                     // WeekendDay. The token values are not checked, so any two days count as a
-                     // weekend.
+                     // For weekly patterns, 7 tokens collapse to Day, 5 without Sunday (0) and
+                     // Saturday (6) to Weekday, and 0 with 6 to WeekendDay.
                      if (p_recurrence.m_RecurrencePattern == RecType.REC_TYPE_WEEKLY)
                      {
                          if (size == 7) { list.Add(DayOfWeek.Day); return list; }
-                         else if (size == 5) { list.Add(DayOfWeek.Weekday); return list; }
-                         else if (size == 2) { list.Add(DayOfWeek.WeekendDay); return list; }
+                         else if (size == 5 && Array.IndexOf(occurDays, "0") == -1 && Array.IndexOf(occurDays, "6") == -1) { list.Add(DayOfWeek.Weekday); return list; }
+                         else if (size == 2 && Array.IndexOf(occurDays, "0") != -1 && Array.IndexOf(occurDays, "6") != -1) { list.Add(DayOfWeek.WeekendDay); return list; }
                      }
                      else
                      {
@@ -101,9 +100,9 @@ namespace TORTEZA.ExchangeEwsWriter
                          }
                          return list;
                      }
-                     // Only weekly patterns with a token count other than 7, 5 or 2 reach this
-                     // point. These tokens are not stripped of a '.' prefix.
-                     if (occurDays.Length == 5) { list.Add(DayOfWeek.Weekday); }
+                     // Only weekly patterns that did not collapse above reach this point. These
+                     // tokens are not stripped of a '.' prefix.
+                     if (occurDays.Length == 5 && Array.IndexOf(occurDays, "0") == -1 && Array.IndexOf(occurDays, "6") == -1) { list.Add(DayOfWeek.Weekday); }
                      else if (occurDays.Length == 2 && Array.IndexOf(occurDays, Convert.ToString(0)) != -1 && Array.IndexOf(occurDays, Convert.ToString(6)) != -1) { list.Add(DayOfWeek.WeekendDay); }
                      else
                      {
@@ -145,8 +144,8 @@ namespace TORTEZA.ExchangeEwsWriter
          {
              name = regEx.Replace(name, replacement);
              name = name.Trim();
-             // Any name containing "Greenwich" is searched as "Chennai" instead.
-             if (name.Contains("Greenwich")) name = "Chennai";
+             // Any name containing "Greenwich" is searched as "London" instead.
+             if (name.Contains("Greenwich")) name = "London";
              try
              {
                  int tryCount = 0;
@@ -170,9 +169,10 @@ namespace TORTEZA.ExchangeEwsWriter
                          }
                          break;
                      }
-                     catch (Exception)
+                     catch (Exception ex)
                      {
                          tryCount++;
+                         m_objLogFile.LogError("EwsEngine", "GetTimeZone", ex.Message);
                      }
                  }
              }
@@ -245,13 +245,11 @@ namespace TORTEZA.ExchangeEwsWriter
                         task.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
                     else
                     {
-                        // Last resort: a RichTextBox extracts the plain text from the RTF. That
-                        // text is still sent with BodyType.Html. An invalid RTF throws here and
-                        // lands in the outer catch.
-                        RichTextBox textBox = new RichTextBox();
+                        // Last resort: a RichTextBox extracts the plain text from the RTF, sent
+                        // as plain text. An invalid RTF throws here and lands in the outer catch.
+                        using RichTextBox textBox = new RichTextBox();
                         textBox.Rtf = p_sysDistListItem.RTFBody;
-                        task.Body = new Independentsoft.Exchange.Body(textBox.Text, BodyType.Html);
-                        textBox.Dispose();
+                        task.Body = new Independentsoft.Exchange.Body(textBox.Text);
                     }
                 }
                 else
@@ -264,9 +262,7 @@ namespace TORTEZA.ExchangeEwsWriter
                 }
                 if (p_sysDistListItem.Subject != null && p_sysDistListItem.Subject != "")
                 {
-                    // The subject is only set when Subject is non-empty, but its value is taken
-                    // from DLName.
-                    task.Subject = regEx.Replace(p_sysDistListItem.DLName,"");
+                    task.Subject = regEx.Replace(p_sysDistListItem.Subject,"");
                 }
                 if (p_sysDistListItem.Members != null)
                 {
@@ -343,10 +339,9 @@ namespace TORTEZA.ExchangeEwsWriter
                             task.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
                         else
                         {
-                            RichTextBox textBox = new RichTextBox();
+                            using RichTextBox textBox = new RichTextBox();
                             textBox.Rtf = p_sysNoteItem.RTFBody; 
-                            task.Body = new Independentsoft.Exchange.Body(textBox.Text, BodyType.Html);
-                            textBox.Dispose();
+                            task.Body = new Independentsoft.Exchange.Body(textBox.Text);
                         }
                     }
                 if (p_sysNoteItem.Subject != null && p_sysNoteItem.Subject != "")
@@ -391,7 +386,6 @@ namespace TORTEZA.ExchangeEwsWriter
                         task.Color = NoteColor.White; break;
                 }
 
-                // The flag object is only filled in locally in this method.
                 if (p_sysNoteItem.FlagStatus > 0)
                 {
                     switch (p_sysNoteItem.FlagStatus)
@@ -404,6 +398,8 @@ namespace TORTEZA.ExchangeEwsWriter
 
                 if (p_sysNoteItem.FlagDueBy > DateTime.MinValue)
                     flag.DueDate = p_sysNoteItem.FlagDueBy;
+                if (p_sysNoteItem.FlagStatus > 0 || p_sysNoteItem.FlagDueBy > DateTime.MinValue)
+                    task.Flag = flag;
                 }
             catch (Exception Ex)
             {
@@ -438,10 +434,9 @@ namespace TORTEZA.ExchangeEwsWriter
                         task.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
                     else
                     {
-                        RichTextBox textBox = new RichTextBox();
+                        using RichTextBox textBox = new RichTextBox();
                         textBox.Rtf = p_sysJournalItem.RTFBody;
-                        task.Body = new Independentsoft.Exchange.Body(textBox.Text, BodyType.Html);
-                        textBox.Dispose();
+                        task.Body = new Independentsoft.Exchange.Body(textBox.Text);
                     }
                 }
 
@@ -458,9 +453,9 @@ namespace TORTEZA.ExchangeEwsWriter
 
                 if (p_sysJournalItem.Companies != null && p_sysJournalItem.Companies != "")
                 {
-                    // Companies split on ':' and space with no empty removal. For example "A  B"
-                    // gives "A", "" and "B", and all three are added.
-                    string[] companies = p_sysJournalItem.Companies.Split(new Char[] {':'	, ' ' });
+                    // Companies split on ':', empty entries dropped. For example "A Ltd::B" gives
+                    // "A Ltd" and "B".
+                    string[] companies = p_sysJournalItem.Companies.Split(new Char[] {':'}, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string company in companies)
                     {
                         task.Companies.Add(regEx.Replace(company,replacement));
@@ -512,6 +507,8 @@ namespace TORTEZA.ExchangeEwsWriter
 
                 if (p_sysJournalItem.FlagDueBy > DateTime.MinValue)
                     flag.DueDate = p_sysJournalItem.FlagDueBy;
+                if (p_sysJournalItem.FlagStatus > 0 || p_sysJournalItem.FlagDueBy > DateTime.MinValue)
+                    task.Flag = flag;
 
                 if (p_sysJournalItem.Type != null && p_sysJournalItem.Type != "")
                     task.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
@@ -524,12 +521,11 @@ namespace TORTEZA.ExchangeEwsWriter
                 if (p_sysJournalItem.Contacts != null && !p_sysJournalItem.Contacts.Contains(";"))
                     task.Contacts.Add(p_sysJournalItem.Contacts);
 
-                // This final Type step also overwrites TypeDescription with Type, so the
-                // TypeDescription copied above stays only when Type is empty.
+                // Without its own TypeDescription, the journal takes Type as its description.
                 if (p_sysJournalItem.Type != null && p_sysJournalItem.Type != "")
                 {
                     task.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
-                    task.TypeDescription = task.Type;
+                    task.TypeDescription = task.TypeDescription ?? task.Type;
                 }
 
                 if (p_sysJournalItem.Categories != null)

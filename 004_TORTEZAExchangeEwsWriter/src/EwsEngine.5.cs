@@ -54,18 +54,17 @@ namespace TORTEZA.ExchangeEwsWriter
                     {
                         // RichTextBox is a Windows Forms control, so this path must run on a
                         // thread where creating a control works.
-                        RichTextBox rtbox = new RichTextBox();
+                        using RichTextBox rtbox = new RichTextBox();
                         rtbox.Rtf = p_sysTaskItem.RTFBody;
                         string sInvalidCharacters = m_strInvalidCharacters;
                         // Each character in m_strInvalidCharacters becomes a space. Setting Text
-                        // again on each pass re-reads the control. The result is plain text, yet
-                        // it is still labelled HTML.
+                        // again on each pass re-reads the control. The result is sent as plain
+                        // text.
                         foreach (char invalidCharacter in sInvalidCharacters)
                         {
                             rtbox.Text = rtbox.Text.Replace(invalidCharacter, ' ');
                         }
-                        task.Body = new Body(rtbox.Text, BodyType.HTML);
-                        rtbox.Dispose();
+                        task.Body = new Body(rtbox.Text);
                     }
                 }
                 else
@@ -152,28 +151,21 @@ namespace TORTEZA.ExchangeEwsWriter
                 {
                     string strSubject = p_sysTaskItem.Subject;
                     strSubject = regEx.Replace(strSubject, replacement);
-                    // The subject cleaned by regEx is never used. When there are NULs, only the
-                    // trailing ones are trimmed from the original subject.
+                    // When there are NULs, trailing ones are also trimmed from the cleaned subject.
                     if (p_sysTaskItem.Subject.Contains("\0"))
                     {
                         {
                             char[] trimChar = { '\0' };
-                            task.Subject = p_sysTaskItem.Subject.TrimEnd(trimChar);
+                            task.Subject = strSubject.TrimEnd(trimChar);
 
                         }
                     }
                     else
-                        task.Subject = (p_sysTaskItem.Subject);
+                        task.Subject = (strSubject);
                 }
                 if (p_sysTaskItem.DueDate > DateTime.MinValue) task.DueDate = (DateTime)p_sysTaskItem.DueDate;
-                // The start date is copied only when it is set and differs from the due date. The
-                // else branch still assigns it, which includes MinValue.
+                // The start date is copied only when it is set and differs from the due date.
                 if (p_sysTaskItem.StartDate > DateTime.MinValue && p_sysTaskItem.StartDate != (DateTime)task.DueDate) task.StartDate = (DateTime)p_sysTaskItem.StartDate;
-                else
-                {
-
-                    task.StartDate = (DateTime)p_sysTaskItem.StartDate;
-                }
                 if (p_sysTaskItem.EndDate > DateTime.MinValue && p_sysTaskItem.StartDate != (DateTime)task.DueDate) { task.CommonEndDate = (DateTime)task.DueDate; }
 
 
@@ -371,9 +363,8 @@ namespace TORTEZA.ExchangeEwsWriter
                         }
                         else
                         {
-                            // The check is on RecurrenceEndDate, but the range ends at DueDate.
                             if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue)
-                                rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.DueDate);
+                                rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                         }
                         break;
                 }
@@ -556,11 +547,8 @@ namespace TORTEZA.ExchangeEwsWriter
                     if (f_genMsgItem.Attachments != null && ItemId.Id != null && p_bLoadEml == false)
                     {
                         m_RetryCount = 1;
-                        addAttachments(f_genMsgItem, ItemId);
-                        // This sets the status to true whether or not each attachment upload
-                        // worked, because addAttachments logs its own failures and never throws
-                        // them.
-                        blnSaveStatus = true;
+                        // The item counts as saved only when every file attachment was uploaded.
+                        blnSaveStatus = addAttachments(f_genMsgItem, ItemId);
                     }
                 }
                 catch (Exception Ex)
@@ -584,13 +572,13 @@ namespace TORTEZA.ExchangeEwsWriter
         }
         /// <summary>
         /// Uploads each attachment of the source item to the saved item. A failure in one file
-        /// attachment is logged and the loop moves on to the next. Embedded items go to
-        /// addEmbededAttachment.
+        /// attachment is logged and the loop moves on to the next; false when any failed.
+        /// Embedded items go to addEmbededAttachment.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void addAttachments(TORTEZA.SysMessagingItems.GenericMessageItem f_genMsgItem, Independentsoft.Exchange.ItemId f_ItemId)
+        private bool addAttachments(TORTEZA.SysMessagingItems.GenericMessageItem f_genMsgItem, Independentsoft.Exchange.ItemId f_ItemId)
         {
-
+            bool blnAdded = true;
             Independentsoft.Exchange.FileAttachment fileAttachment = null;
 
             try
@@ -604,10 +592,10 @@ namespace TORTEZA.ExchangeEwsWriter
                     {
                         try
                         {
-                            // When AsArray is null, fileAttachment keeps the previous item's
-                            // attachment, or null on the first item.
+                            // An attachment without content is skipped.
                             if (item.AsArray != null)
                                 fileAttachment = new Independentsoft.Exchange.FileAttachment(item.AsArray, fileName);
+                            else continue;
                            // The contact photo flag is set only when the requested server version
                            // is neither Exchange2007_SP1 nor Exchange2010.
                            if (item.AttachmentContactPhoto && (m_services.RequestServerVersion != Independentsoft.Exchange.RequestServerVersion.Exchange2007_SP1 && m_services.RequestServerVersion != Independentsoft.Exchange.RequestServerVersion.Exchange2010))
@@ -619,6 +607,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         }
                         catch (Exception Ex)
                         {
+                            blnAdded = false;
                             m_objLogFile.LogError("EwsEngine", "AddAttachments", Ex.Message);
                             m_objLogFile.LogError("EwsEngine", "AddAttachments", Ex.StackTrace);
 
@@ -633,6 +622,7 @@ namespace TORTEZA.ExchangeEwsWriter
             }
             catch (Exception Ex)
             {
+                blnAdded = false;
                 m_objLogFile.LogError("EwsEngine", "AddAttachments", Ex.Message);
                 m_objLogFile.LogError("EwsEngine", "AddAttachments", Ex.StackTrace);
                 // A busy reply restarts the whole loop after one minute. Attachments uploaded
@@ -649,7 +639,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             m_RetryCount++;
                             m_objLogFile.LogError("EwsEngine", "AddAttachments", "==========TRYING AGAIN=========");
-                            addAttachments(f_genMsgItem, f_ItemId);
+                            blnAdded = addAttachments(f_genMsgItem, f_ItemId);
                         }
                         catch (Exception)
                         {
@@ -658,7 +648,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     }
                 }
             }
-
+            return blnAdded;
         }
     }
 }

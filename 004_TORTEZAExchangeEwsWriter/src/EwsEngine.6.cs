@@ -64,6 +64,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             if (objAttachItem.ContentID != null)
                                                 fileAttachment06.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
@@ -100,6 +101,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             if (objAttachItem.ContentID != null)
                                                 fileAttachment06.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
@@ -134,6 +136,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             if (objAttachItem.ContentID != null)
                                                 fileAttachment06.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
@@ -168,6 +171,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             if (objAttachItem.ContentID != null)
                                                 fileAttachment06.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
@@ -202,6 +206,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             if (objAttachItem.ContentID != null)
                                                 fileAttachment06.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
@@ -242,6 +247,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             fileAttachment06.ContentId = objAttachItem.ContentID;
                                             m_services.CreateAttachment(fileAttachment06, ID.ToString());
                                         }
@@ -273,6 +279,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             if (objAttachItem.AsArray != null)
                                                 fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                            else continue;
                                             fileAttachment06.ContentId = objAttachItem.ContentID;
                                             m_services.CreateAttachment(fileAttachment06, ID.ToString());
                                         }
@@ -287,7 +294,6 @@ namespace TORTEZA.ExchangeEwsWriter
                 else
                 {
                     // A plain file is created under ID, and p_ItemId is not used on this path.
-                    // Callers that pass a null item id depend on ID for the parent.
                     fileAttachment06 = new FileAttachment(p_attachment.AsArray, p_attachment.FileName);
                     fileAttachment06.ContentId = p_attachment.ContentID;
                     m_services.CreateAttachment(fileAttachment06, ID.ToString());
@@ -384,7 +390,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                 // Each child gets its own retry budget. A busy server can
                                 // therefore cost a one-minute wait and one retry for every child.
                                 m_RetryCount = 1;
-                               addEmbededAttachment(null, attachment, attachID);
+                               addEmbededAttachment(new Independentsoft.Exchange.ItemId(attachID.ToString()), attachment, attachID);
                             }
                         }
 
@@ -401,7 +407,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         {  foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemAppt.Attachments)
                             {
                                 m_RetryCount = 1;
-                                addEmbededAttachment(null, attachment, attachID);
+                                addEmbededAttachment(new Independentsoft.Exchange.ItemId(attachID.ToString()), attachment, attachID);
                             }
                         }
 
@@ -416,11 +422,9 @@ namespace TORTEZA.ExchangeEwsWriter
                             foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemMail.Attachments)
                             {
                                 m_RetryCount = 1;
-                                // Only the mail case gives the child call an item id, built from
-                                // the new attachment id. Embedded children are created under
-                                // p_ItemId, while plain files use attachID. The other cases pass
-                                // null for p_ItemId, so their plain files still find a parent
-                                // through attachID.
+                                // The child call gets an item id built from the new attachment
+                                // id, as in every case. Embedded children are created under
+                                // p_ItemId, while plain files use attachID.
                                 Independentsoft.Exchange.ItemId nitemId = new Independentsoft.Exchange.ItemId(attachID.ToString());
                                 addEmbededAttachment(nitemId, attachment, attachID);
                             }
@@ -437,7 +441,7 @@ namespace TORTEZA.ExchangeEwsWriter
                             foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemTask.Attachments)
                             {
                                 m_RetryCount = 1;
-                                addEmbededAttachment(null, attachment, attachID);
+                                addEmbededAttachment(new Independentsoft.Exchange.ItemId(attachID.ToString()), attachment, attachID);
                             }
                         }
 
@@ -453,7 +457,7 @@ namespace TORTEZA.ExchangeEwsWriter
                             foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemContactGroup.Attachments)
                             {
                                 m_RetryCount = 1;
-                                addEmbededAttachment(null, attachment, attachID);
+                                addEmbededAttachment(new Independentsoft.Exchange.ItemId(attachID.ToString()), attachment, attachID);
                             }
                         }
 

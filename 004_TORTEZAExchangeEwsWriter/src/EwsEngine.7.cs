@@ -55,13 +55,12 @@ namespace TORTEZA.ExchangeEwsWriter
 					{
 						// This is the last resort when both converters fail. The RichTextBox
 						// parses the RTF and keeps only its plain text, so formatting is lost but
-						// the note text survives.
-						RichTextBox oRichTextBox = new RichTextBox();
-						oRichTextBox.Rtf = f_sysContactItem.RTFBody;
-						ewsContact.Body = new Body(oRichTextBox.Text,BodyType.HTML);
+						// the note text survives, sent as plain text.
 						// The control is a Windows Forms component holding native resources, so it
-						// is disposed straight after its text is read.
-						oRichTextBox.Dispose();
+						// is disposed as soon as this block ends, even when the RTF throws.
+						using RichTextBox oRichTextBox = new RichTextBox();
+						oRichTextBox.Rtf = f_sysContactItem.RTFBody;
+						ewsContact.Body = new Body(oRichTextBox.Text);
 					}
 				}
 				else
@@ -481,7 +480,7 @@ namespace TORTEZA.ExchangeEwsWriter
 				{	
 					//The gregorian Calendar sets the time to the start of the day instead of end / start (depending on culture)
 					//Therefore, the thirdparty api will display the incorrect date, because it will minue the no. hours from today
-					if(ewsContact.Birthday.TimeOfDay == DateTime.MinValue.TimeOfDay)
+					if(f_sysContactItem.Birthday.TimeOfDay == DateTime.MinValue.TimeOfDay)
 					{
 						ewsContact.Birthday = f_sysContactItem.Birthday;
 						ewsContact.Birthday = ewsContact.Birthday.AddDays(1);	
@@ -496,7 +495,7 @@ namespace TORTEZA.ExchangeEwsWriter
 				{	
 					//The gregorian Calendar sets the time to the start of the day instead of end / start (depending on culture)
 					//Therefore, the thirdparty api will display the incorrect date, because it will minue the no. hours from today
-					if(ewsContact.WeddingAnniversary.TimeOfDay == DateTime.MinValue.TimeOfDay)
+					if(f_sysContactItem.Anniversary.TimeOfDay == DateTime.MinValue.TimeOfDay)
 					{
 						ewsContact.WeddingAnniversary = f_sysContactItem.Anniversary;
 						ewsContact.WeddingAnniversary = ewsContact.WeddingAnniversary.AddDays(1);
@@ -732,6 +731,8 @@ namespace TORTEZA.ExchangeEwsWriter
 				// MinValue means there is no due date, so the due date is only set for real dates.
 				if(f_sysContactItem.FlagDueBy > DateTime.MinValue)
 					ewsFlag.DueDate = f_sysContactItem.FlagDueBy;
+				if(f_sysContactItem.FlagStatus > 0 || f_sysContactItem.FlagDueBy > DateTime.MinValue)
+					ewsContact.Flag = ewsFlag;
 				#endregion
 			}
 			catch (Exception ex)
@@ -741,7 +742,7 @@ namespace TORTEZA.ExchangeEwsWriter
 			}
 			finally
 			{
-				// This only clears local references. The contact being returned is not affected.
+				// This only clears local references. The contact being returned keeps its flag.
 				if(ewsEmailAddress != null)
 					ewsEmailAddress = null;
 				if(ewsFlag != null)

@@ -189,9 +189,9 @@ namespace TORTEZA.ExchangeEwsWriter
                             // When the HTML declares a charset, the text is decoded again from the
                             // original bytes with that charset, replacing the codepage-based
                             // decode above. The value is taken from just after "charset=" up to
-                            // the first ">" that follows it. For example, csCheck =
-                            // charset="utf-8"> has ">" at index 15; 15 - 8 = 7 gives "utf-8" with
-                            // its quotes, and the quotes are stripped below.
+                            // the first ">", "/", space or ";" that follows it, or to the end. For
+                            // example, csCheck = charset="utf-8"> has ">" at index 15; 15 - 8 = 7
+                            // gives "utf-8" with its quotes, and the quotes are stripped below.
                             if (tempBody.Contains("charset="))
                             {
                                 int iStartIndex = tempBody.IndexOf("charset=");
@@ -200,7 +200,8 @@ namespace TORTEZA.ExchangeEwsWriter
                                 iStartIndex += 8;
 
                                 // cut the charset value used for the encoding
-                                int _iLength = csCheck.IndexOf(">");
+                                int _iLength = csCheck.IndexOfAny(new char[] { '>', '/', ' ', ';' });
+                                if (_iLength < 0) _iLength = csCheck.Length;
                                 _iLength -= 8;
                                 string _encoding = tempBody.Substring(iStartIndex, _iLength);
 
@@ -252,8 +253,7 @@ namespace TORTEZA.ExchangeEwsWriter
 
                             // RTF is converted in three tries: the Itenso converter first, then
                             // the Aspose-based helper when the first result is null, then plain
-                            // text taken from a RichTextBox. Even the plain-text fallback is
-                            // stored with BodyType.HTML.
+                            // text taken from a RichTextBox, stored as plain text.
                             string rtfHtmlBody = ConvertRtfToHtml(p_tempMail.RTFBody, out bisInvalidRTF);
 
                             if (rtfHtmlBody == null)
@@ -274,12 +274,11 @@ namespace TORTEZA.ExchangeEwsWriter
                             else
                             {
                                 // RichTextBox.Rtf parses the RTF and .Text drops all formatting.
-                                // The control is disposed right away because it holds a window
-                                // handle.
-                                RichTextBox tempRTFBox = new RichTextBox();
+                                // The control is disposed when this block ends, even when the RTF
+                                // throws, because it holds a window handle.
+                                using RichTextBox tempRTFBox = new RichTextBox();
                                 tempRTFBox.Rtf = p_tempMail.RTFBody;
-                                f_tempMessage.Body = new Body(tempRTFBox.Text, BodyType.HTML);
-                                tempRTFBox.Dispose();
+                                f_tempMessage.Body = new Body(tempRTFBox.Text, BodyType.PlainText);
                             }
                         }
                     }
@@ -402,13 +401,6 @@ namespace TORTEZA.ExchangeEwsWriter
                     }
                     if (p_tempMail.TransportMessageHeader != null && p_tempMail.TransportMessageHeader != "")
                     {
-                        // Every "?" is removed from the whole header block before it is split into
-                        // lines.
-                        if (p_tempMail.TransportMessageHeader.Contains("?"))
-                        {
-                            p_tempMail.TransportMessageHeader = p_tempMail.TransportMessageHeader.Replace("?", "");
-
-                        }
                         string[] messageHeaderSeperator = new string[] { "\r\n" };
                         string[] messageHeader = p_tempMail.TransportMessageHeader.Split(messageHeaderSeperator, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string messageHeaders in messageHeader)

@@ -225,7 +225,6 @@ namespace TORTEZA.ExchangeEwsWriter
 
             try
             {
-                if (p_ISOffice365UserImpersonation == false)
                 {
                     string username = p_ExchangeUserCredentials.UserAdmin.UserName;
                     string password = p_ExchangeUserCredentials.UserAdmin.Password;
@@ -297,18 +296,19 @@ namespace TORTEZA.ExchangeEwsWriter
 
             try
             {
-                DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
-                DirectorySearcher m_searcher = new DirectorySearcher("(&(mailnickname=*)(objectCategory=person))");
+                using DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
+                using DirectorySearcher m_searcher = new DirectorySearcher("(&(mailnickname=*)(objectCategory=person))");
                 m_searcher.SearchRoot = m_directoryEntry;
                 m_searcher.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-                foreach (System.DirectoryServices.SearchResult accountResult in m_searcher.FindAll())
+                using SearchResultCollection accountResults = m_searcher.FindAll();
+                foreach (System.DirectoryServices.SearchResult accountResult in accountResults)
                 {
                     ResultPropertyCollection accountProperties = accountResult.Properties;
                     ResultPropertyValueCollection fullname = accountProperties["name"];
                     ResultPropertyValueCollection emailaddresses = accountProperties["proxyAddresses"];
                     ResultPropertyValueCollection legacyExchangeDN = accountProperties["legacyExchangeDN"];
                     ResultPropertyValueCollection sAMAccountName = accountProperties["samaccountname"];
-                    if (string.Compare(("SMTP:" + f_userSAM), emailaddresses[0].ToString(), true) == 0)
+                    if (emailaddresses.Count > 0 && string.Compare(("SMTP:" + f_userSAM), emailaddresses[0].ToString(), true) == 0)
                     {
                         for (int i = 0; i < emailaddresses.Count; i++)
                         {
@@ -337,10 +337,10 @@ namespace TORTEZA.ExchangeEwsWriter
                     //second try, using samAccountName
                     string domainAndUsername = null;
                     m_objLogFile.LogError("EwsEngine", "->getUserSMTPAddress(): +  second Try ", "");
-                    DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
-                    DirectorySearcher m_searcher = new DirectorySearcher(m_directoryEntry,"(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(f_userSAM) + "))", new string[0], System.DirectoryServices.SearchScope.Subtree);
+                    using DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
+                    using DirectorySearcher m_searcher = new DirectorySearcher(m_directoryEntry,"(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(f_userSAM) + "))", new string[0], System.DirectoryServices.SearchScope.Subtree);
                     SearchResult result = m_searcher.FindOne();
-                        DirectoryEntry entry = result.GetDirectoryEntry();
+                        using DirectoryEntry entry = result.GetDirectoryEntry();
                   
                         if (entry.Properties["sAMAccountName"].Value != null) 
                         domainAndUsername = entry.Properties["sAMAccountName"].Value.ToString();
@@ -433,7 +433,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     int nTF = tempFolderName.Length;
 
                     if (nTF > 255)
-                        tempFolderName = tempFolderName.Substring(0, 255);
+                        tempFolderName = pathAry[tempInt] = tempFolderName.Substring(0, 255);
 
                     if (parentFolderID != null)
                     {
@@ -445,6 +445,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             m_objLogFile.LogError("EwsEngine", "getFolder", ex.Message);
                             m_objLogFile.LogError("EwsEngine", "getFolder", ex.StackTrace);
+                            throw;
                         }
 
                     }
@@ -458,6 +459,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             m_objLogFile.LogError("EwsEngine", "getFolder", ex.Message);
                             m_objLogFile.LogError("EwsEngine", "getFolder", ex.StackTrace);
+                            throw;
                         }
                     }
 
@@ -566,7 +568,10 @@ namespace TORTEZA.ExchangeEwsWriter
                                                     else
                                                         destinationFolderID = m_services.CreateFolder(destExFolder, StandardFolder.MsgFolderRoot);
                                                 }
-                                                catch (Exception exInbox) { }
+                                                catch (Exception exInbox)
+                                                {
+                                                    m_objLogFile.LogError("EwsEngine", "getFolder", exInbox.Message);
+                                                }
                                             }
                                         }
                                         else
@@ -660,6 +665,7 @@ namespace TORTEZA.ExchangeEwsWriter
             {
                 m_objLogFile.LogError("EwsEngine", "getFolder", exGetFolder.Message);
                 m_objLogFile.LogError("EwsEngine", "getFolder", exGetFolder.StackTrace);
+                destExFolder = null;
             }
             return(destExFolder);
         }

@@ -21,6 +21,7 @@ namespace Independentsoft.Exchange
         public Sensitivity? Sensitivity { get; set; }
         public bool? ReminderIsSet { get; set; }
         public int? ReminderMinutesBeforeStart { get; set; }
+        public Flag Flag { get; set; }
         public IList<ExtendedProperty> ExtendedProperties { get; private set; } = new List<ExtendedProperty>();
         public IList<Attachment> Attachments { get; private set; } = new List<Attachment>();
     }
@@ -268,6 +269,10 @@ namespace Independentsoft.Exchange
     {
         public FlagStatus? Status { get; set; }
         public DateTime DueDate { get; set; }
+        public override string ToString()
+        {
+            return ItemText.Format(Status) + (DueDate == DateTime.MinValue ? "" : ", due " + ItemText.Format(DueDate));
+        }
     }
 
     /// <summary>A MAPI property, known here by its name.</summary>
