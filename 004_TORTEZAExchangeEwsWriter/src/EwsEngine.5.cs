@@ -380,7 +380,7 @@ namespace TORTEZA.ExchangeEwsWriter
 
          /// <summary>
          /// Saves one item into the target folder and then its attachments. It returns true when
-         /// the item was created and, where attachments exist, after they were attempted.
+         /// the item was created and, where attachments exist, every file attachment was uploaded.
          /// </summary>
          [MethodImpl(MethodImplOptions.NoInlining)]
         private bool saveItem(Independentsoft.Exchange.Item genericItem, Independentsoft.Exchange.FolderId p_currentFolderId, TORTEZA.SysMessagingItems.GenericMessageItem f_genMsgItem, Boolean p_bLoadEml)
