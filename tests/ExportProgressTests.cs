@@ -89,7 +89,7 @@ namespace Tests
         [Fact]
         public void StartCommandOpensTheDestinationScreen()
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Store.RepoFile("003_RalteVik/bin/Debug/net48/RalteVik.exe") + "\" OLM \"" + Example + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Store.RepoFile("RalteVik/bin/Debug/net48/RalteVik.exe") + "\" OLM \"" + Example + "\"");
             start.UseShellExecute = false;
             using (Process program = Process.Start(start))
             {
