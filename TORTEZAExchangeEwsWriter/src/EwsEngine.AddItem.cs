@@ -226,8 +226,8 @@ namespace TORTEZA.ExchangeEwsWriter
         private Message LoadEml(TORTEZA.SysMessagingItems.Mail f_tempMail, ref bool f_bIsEMLLoaded)
         {
             Message msg = null;
-            Chilkat.Email ML = new Chilkat.Email();
-            TORTEZA.MessagingHelper.MailManipulator m = new TORTEZA.MessagingHelper.MailManipulator();
+            Chilkat.Email objEmail = new Chilkat.Email();
+            TORTEZA.MessagingHelper.MailManipulator objMailManipulator = new TORTEZA.MessagingHelper.MailManipulator();
             char[] cDelimiter = { ';' };
 
             string methodName = "LoadEml";
@@ -238,21 +238,21 @@ namespace TORTEZA.ExchangeEwsWriter
                 {
                     if (!(System.IO.File.Exists(f_tempMail.m_strEMLFilePath)))
                     {
-                        m.convertEmailItemToEml(ref f_tempMail, f_tempMail.m_strEMLFilePath, m_tempPath);
+                        objMailManipulator.convertEmailItemToEml(ref f_tempMail, f_tempMail.m_strEMLFilePath, m_tempPath);
                     }
 
-                    f_bIsEMLLoaded = ML.LoadEml(f_tempMail.m_strEMLFilePath);
+                    f_bIsEMLLoaded = objEmail.LoadEml(f_tempMail.m_strEMLFilePath);
                 }
 
-                // With no EML path, ML stays a new empty email, so the message is built from its
+                // With no EML path, objEmail stays a new empty email, so the message is built from its
                 // empty MIME and all content comes from the overlays below.
-                MimeContent msgMimeCoent = new MimeContent(ML.GetMime());
-                msg = new Independentsoft.Exchange.Message(msgMimeCoent);
+                MimeContent msgMimeContent = new MimeContent(objEmail.GetMime());
+                msg = new Independentsoft.Exchange.Message(msgMimeContent);
 
                 // The subject parsed from the MIME replaces the one the message already holds only
                 // when it is non-empty.
-                if (!string.IsNullOrEmpty(ML.Subject))
-                    msg.Subject = ML.Subject;
+                if (!string.IsNullOrEmpty(objEmail.Subject))
+                    msg.Subject = objEmail.Subject;
 
                 //tempMail.Importance
                 if (f_tempMail.Importance >= 0 && f_tempMail.Importance < 3)
@@ -467,12 +467,12 @@ namespace TORTEZA.ExchangeEwsWriter
             }
             finally
             {
-                ML = null;
+                objEmail = null;
                 // The finally block runs whether loading succeeded or threw, so the EML file is
                 // always deleted here, including one addItem never generated; a retry from the
                 // same path must regenerate it first.
                 if (File.Exists(f_tempMail.m_strEMLFilePath)) File.Delete(f_tempMail.m_strEMLFilePath);
-                m = null;
+                objMailManipulator = null;
             }
             return msg;
         }
@@ -486,8 +486,8 @@ namespace TORTEZA.ExchangeEwsWriter
         private Message LoadEmlFromFile(TORTEZA.SysMessagingItems.Mail f_tempMail)
         {
             Message msg = null;
-            Chilkat.Email ML = new Chilkat.Email();
-            TORTEZA.MessagingHelper.MailManipulator m = new TORTEZA.MessagingHelper.MailManipulator();
+            Chilkat.Email objEmail = new Chilkat.Email();
+            TORTEZA.MessagingHelper.MailManipulator objMailManipulator = new TORTEZA.MessagingHelper.MailManipulator();
 
             try
             {
@@ -495,17 +495,17 @@ namespace TORTEZA.ExchangeEwsWriter
                 {
                     if (!(System.IO.File.Exists(f_tempMail.m_strEMLFilePath)))
                     {
-                        m.convertEmailItemToEml(ref f_tempMail, f_tempMail.m_strEMLFilePath, m_tempPath);
-                        ML.LoadEml(f_tempMail.m_strEMLFilePath);
+                        objMailManipulator.convertEmailItemToEml(ref f_tempMail, f_tempMail.m_strEMLFilePath, m_tempPath);
+                        objEmail.LoadEml(f_tempMail.m_strEMLFilePath);
                     }
                     else
                     {
-                        ML.LoadEml(f_tempMail.m_strEMLFilePath);
+                        objEmail.LoadEml(f_tempMail.m_strEMLFilePath);
                     }
                 }
 
-                MimeContent msgMimeCoent = new MimeContent(ML.GetMime());
-                msg = new Independentsoft.Exchange.Message(msgMimeCoent);
+                MimeContent msgMimeContent = new MimeContent(objEmail.GetMime());
+                msg = new Independentsoft.Exchange.Message(msgMimeContent);
 
                 //tempMail.Importance
                 if (f_tempMail.Importance >= 0 && f_tempMail.Importance < 3)

@@ -15,11 +15,11 @@ namespace TORTEZA.ExchangeEwsWriter
     partial class EwsEngine
     {
          [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-         static Month setMonthForTask(TaskItem p_sysAppointmentItem, Month p_month)
+         static Month setMonthForTask(TaskItem p_sysTaskItem, Month p_month)
          {
              // An enum value with no case here leaves the caller's p_month unchanged, so the
              // caller's argument acts as the fallback month.
-             switch (p_sysAppointmentItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum)
+             switch (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum)
              {
                  case Months.APR: p_month = Month.April; break;
                  case Months.AUG: p_month = Month.August; break;
@@ -68,7 +68,7 @@ namespace TORTEZA.ExchangeEwsWriter
                          // skipped, so the list can be shorter than the input or empty.
                          for (int loop = 0; loop < size; loop++)
                          {
-                             string strDay = occurDays[loop].ToString();
+                             string strDay = occurDays[loop];
                              // Only the text after the first '.' is kept. For example "2.Tuesday"
                              // becomes "Tuesday" and "1.3" becomes "3".
                              if(strDay.Contains("."))
@@ -103,12 +103,12 @@ namespace TORTEZA.ExchangeEwsWriter
                      // Only weekly patterns that did not collapse above reach this point. These
                      // tokens are not stripped of a '.' prefix.
                      if (occurDays.Length == 5 && Array.IndexOf(occurDays, "0") == -1 && Array.IndexOf(occurDays, "6") == -1) { list.Add(DayOfWeek.Weekday); }
-                     else if (occurDays.Length == 2 && Array.IndexOf(occurDays, Convert.ToString(0)) != -1 && Array.IndexOf(occurDays, Convert.ToString(6)) != -1) { list.Add(DayOfWeek.WeekendDay); }
+                     else if (occurDays.Length == 2 && Array.IndexOf(occurDays, "0") != -1 && Array.IndexOf(occurDays, "6") != -1) { list.Add(DayOfWeek.WeekendDay); }
                      else
                      {
                          for (int loop = 0; loop < size; loop++)
                          {
-                             switch (occurDays[loop].ToString())
+                             switch (occurDays[loop])
                              {
                                  case "1":
                                  case "Monday": list.Add(DayOfWeek.Monday); break;
@@ -207,7 +207,7 @@ namespace TORTEZA.ExchangeEwsWriter
              catch (Exception Ex)
              {
                  p_Exception = true;
-                m_objLogFile.LogError("EwsEngine->","ConvertRtfToHtml :: ", Ex.Message.ToString());
+                m_objLogFile.LogError("EwsEngine->","ConvertRtfToHtml :: ", Ex.Message);
                 m_objLogFile.LogError("EwsEngine", "ConvertRtfToHtml", " Stack Strace : " + Ex.StackTrace);
              }
              finally
@@ -222,16 +222,16 @@ namespace TORTEZA.ExchangeEwsWriter
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private Independentsoft.Exchange.DistributionList convertDistListItemToEwsContactGroup(DistListItem p_sysDistListItem)
         {
-            Independentsoft.Exchange.DistributionList task = new Independentsoft.Exchange.DistributionList();
+            Independentsoft.Exchange.DistributionList distList = new Independentsoft.Exchange.DistributionList();
             try
             {
                 if (p_sysDistListItem.DLName != null && p_sysDistListItem.DLName != "")
-                    task.DisplayName = regEx.Replace(p_sysDistListItem.DLName,replacement);
+                    distList.DisplayName = regEx.Replace(p_sysDistListItem.DLName,replacement);
 
                 // Body precedence is HTML, then RTF, then plain Body. Only the first non-empty
                 // source is used.
                 if (p_sysDistListItem.HTMLBody != null && p_sysDistListItem.HTMLBody != "")
-                    task.Body = new Independentsoft.Exchange.Body(p_sysDistListItem.HTMLBody, BodyType.Html);
+                    distList.Body = new Independentsoft.Exchange.Body(p_sysDistListItem.HTMLBody, BodyType.Html);
                 else if (p_sysDistListItem.RTFBody != null && p_sysDistListItem.RTFBody != "")
                 {
                     bool rtfContainsError = false;
@@ -242,33 +242,33 @@ namespace TORTEZA.ExchangeEwsWriter
                     if (string.IsNullOrEmpty(htmlContent))
                     { rtfContainsError = false; htmlContent = ConvertRtfToHtml(p_sysDistListItem.RTFBody, out rtfContainsError); if (string.IsNullOrEmpty(htmlContent)) rtfContainsError = true; }
                     if (!rtfContainsError && !string.IsNullOrEmpty(htmlContent))
-                        task.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
+                        distList.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
                     else
                     {
                         // Last resort: a RichTextBox extracts the plain text from the RTF, sent
                         // as plain text. An invalid RTF throws here and lands in the outer catch.
                         using RichTextBox textBox = new RichTextBox();
                         textBox.Rtf = p_sysDistListItem.RTFBody;
-                        task.Body = new Independentsoft.Exchange.Body(textBox.Text);
+                        distList.Body = new Independentsoft.Exchange.Body(textBox.Text);
                     }
                 }
                 else
                 {
                     if (p_sysDistListItem.Body != null && p_sysDistListItem.Body != "")
                     {
-                        task.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysDistListItem.Body,""));
+                        distList.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysDistListItem.Body,""));
                     }
 
                 }
                 if (p_sysDistListItem.Subject != null && p_sysDistListItem.Subject != "")
                 {
-                    task.Subject = regEx.Replace(p_sysDistListItem.Subject,"");
+                    distList.Subject = regEx.Replace(p_sysDistListItem.Subject,"");
                 }
                 if (p_sysDistListItem.Members != null)
                 {
                     foreach (DistListEntry member in p_sysDistListItem.Members)
                     {
-                        DistributionListMember emailAddress = null;
+                        DistributionListMember listMember = null;
                         // A member with a name and a well-formed address is added as is. One with
                         // a bad address is logged and left out. One missing a name or an address
                         // gets the placeholder mailbox, so the member count is kept.
@@ -279,14 +279,14 @@ namespace TORTEZA.ExchangeEwsWriter
                             // name or brackets.
                             bool valid = Regex.IsMatch(member.EmailID, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
                             if (valid)
-                                emailAddress = new DistributionListMember(new Mailbox(regEx.Replace(member.EmailID,""), regEx.Replace(member.Name,"")));
+                                listMember = new DistributionListMember(new Mailbox(regEx.Replace(member.EmailID,""), regEx.Replace(member.Name,"")));
                             else
                                 m_objLogFile.LogError("EwsEngine", "convertDistListItemToEwsContactGroup", "Member email address not valid : " + member.EmailID);
                         }
                         else
-                            emailAddress = new DistributionListMember(new Mailbox("default@default.com"));
-                        if(emailAddress != null)
-                            task.Members.Add(emailAddress);
+                            listMember = new DistributionListMember(new Mailbox("default@default.com"));
+                        if(listMember != null)
+                            distList.Members.Add(listMember);
                     }
                 }
                 if (p_sysDistListItem.Categories != null)
@@ -300,7 +300,7 @@ namespace TORTEZA.ExchangeEwsWriter
                         if (!String.IsNullOrEmpty(category))
                         {
                             string newString = category.Trim();
-                            task.Categories.Add(regEx.Replace(newString,""));
+                            distList.Categories.Add(regEx.Replace(newString,""));
                         }
                     }
                 }
@@ -310,21 +310,21 @@ namespace TORTEZA.ExchangeEwsWriter
                 m_objLogFile.LogError("EwsEngine", "convertDistListItemToEwsContactGroup", Ex.Message);
                 m_objLogFile.LogError("EwsEngine", "convertDistListItemToEwsContactGroup", Ex.StackTrace);
             }
-            return task;
+            return distList;
         }
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private Independentsoft.Exchange.Note convertNoteItemToEwsNotes(NoteItem p_sysNoteItem)
         {
-            Independentsoft.Exchange.Note task = new Independentsoft.Exchange.Note();
+            Independentsoft.Exchange.Note note = new Independentsoft.Exchange.Note();
             Independentsoft.Exchange.Flag flag = new Independentsoft.Exchange.Flag();
             try
             {
                 // Each later non-empty source replaces the body set before it, so RTF beats HTML
                 // and HTML beats plain Body. This is the reverse of the check order.
                 if (p_sysNoteItem.Body != null && p_sysNoteItem.Body != "")
-                    task.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysNoteItem.Body,""));
+                    note.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysNoteItem.Body,""));
                 if (p_sysNoteItem.HTMLBody != null && p_sysNoteItem.HTMLBody != "")
-                    task.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysNoteItem.HTMLBody, ""), BodyType.Html);
+                    note.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysNoteItem.HTMLBody, ""), BodyType.Html);
 
                     // RTF handling works the same way as in the contact group conversion:
                     // MailManipulator, then Itenso, then RichTextBox text.
@@ -336,29 +336,29 @@ namespace TORTEZA.ExchangeEwsWriter
                         if (string.IsNullOrEmpty(htmlContent))
                         { rtfContainsError = false; htmlContent = ConvertRtfToHtml(p_sysNoteItem.RTFBody, out rtfContainsError); if (string.IsNullOrEmpty(htmlContent)) rtfContainsError = true; }
                         if (!rtfContainsError && !string.IsNullOrEmpty(htmlContent))
-                            task.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
+                            note.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
                         else
                         {
                             using RichTextBox textBox = new RichTextBox();
                             textBox.Rtf = p_sysNoteItem.RTFBody; 
-                            task.Body = new Independentsoft.Exchange.Body(textBox.Text);
+                            note.Body = new Independentsoft.Exchange.Body(textBox.Text);
                         }
                     }
                 if (p_sysNoteItem.Subject != null && p_sysNoteItem.Subject != "")
                 {
                     if (p_sysNoteItem.Subject.Contains("\0"))
-                        task.Subject = p_sysNoteItem.Subject.Replace("\0", "");
+                        note.Subject = p_sysNoteItem.Subject.Replace("\0", "");
                     // The subject that stays is the one set here, from the original Subject.
-                    task.Subject = regEx.Replace(p_sysNoteItem.Subject,"");
+                    note.Subject = regEx.Replace(p_sysNoteItem.Subject,"");
                 }
                 // -2 and any value not listed leave the note's default importance in place.
                 switch (p_sysNoteItem.Importance)
                 {
                     case -2: break;
-                    case 0: task.Importance 
+                    case 0: note.Importance 
                         = Independentsoft.Exchange.Importance.Normal; break;
-                    case -1: task.Importance = Independentsoft.Exchange.Importance.Low; break;
-                    case 1: task.Importance = Independentsoft.Exchange.Importance.High; break;
+                    case -1: note.Importance = Independentsoft.Exchange.Importance.Low; break;
+                    case 1: note.Importance = Independentsoft.Exchange.Importance.High; break;
                 }
                 if (p_sysNoteItem.Categories != null)
                 {
@@ -370,20 +370,20 @@ namespace TORTEZA.ExchangeEwsWriter
                         string newString = category.Trim();
                         if (newString != "")
                         {
-                            task.Categories.Add(regEx.Replace(newString,""));
+                            note.Categories.Add(regEx.Replace(newString,""));
                         }
                     }                   
                 }
                 // Both 3 and 5 map to White. Other values leave the default color.
                 switch (p_sysNoteItem.Color)
                 {
-                    case 0: task.Color = NoteColor.Blue; break;
-                    case 1: task.Color = NoteColor.Green; break;
-                    case 2: task.Color = NoteColor.Pink; break;
-                    case 3: task.Color = NoteColor.White; break;
-                    case 4: task.Color = NoteColor.Yellow; break;
+                    case 0: note.Color = NoteColor.Blue; break;
+                    case 1: note.Color = NoteColor.Green; break;
+                    case 2: note.Color = NoteColor.Pink; break;
+                    case 3: note.Color = NoteColor.White; break;
+                    case 4: note.Color = NoteColor.Yellow; break;
                     case 5: 
-                        task.Color = NoteColor.White; break;
+                        note.Color = NoteColor.White; break;
                 }
 
                 if (p_sysNoteItem.FlagStatus > 0)
@@ -399,21 +399,20 @@ namespace TORTEZA.ExchangeEwsWriter
                 if (p_sysNoteItem.FlagDueBy > DateTime.MinValue)
                     flag.DueDate = p_sysNoteItem.FlagDueBy;
                 if (p_sysNoteItem.FlagStatus > 0 || p_sysNoteItem.FlagDueBy > DateTime.MinValue)
-                    task.Flag = flag;
+                    note.Flag = flag;
                 }
             catch (Exception Ex)
             {
                 m_objLogFile.LogError("EwsEngine", "convertNoteItemToEwsNotes", Ex.Message);
                 m_objLogFile.LogError("EwsEngine", "convertNoteItemToEwsNotes", Ex.StackTrace);
             }
-            return task;
+            return note;
 
         }
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private Independentsoft.Exchange.Journal convertJournalItemToEwsJournal(JournalItem p_sysJournalItem)
         {
-            Independentsoft.Exchange.Journal task = new Independentsoft.Exchange.Journal();
-            Independentsoft.Exchange.Reminder reminder = new Independentsoft.Exchange.Reminder();
+            Independentsoft.Exchange.Journal journal = new Independentsoft.Exchange.Journal();
             Independentsoft.Exchange.Flag flag = new Independentsoft.Exchange.Flag();
 
             try
@@ -421,7 +420,7 @@ namespace TORTEZA.ExchangeEwsWriter
             // Body precedence is the same as for contact groups: HTML, then RTF with converter
             // fallbacks, then plain Body.
             if (p_sysJournalItem.HTMLBody != null && p_sysJournalItem.HTMLBody != "")
-                    task.Body = new Independentsoft.Exchange.Body(p_sysJournalItem.HTMLBody, BodyType.Html);
+                    journal.Body = new Independentsoft.Exchange.Body(p_sysJournalItem.HTMLBody, BodyType.Html);
 
                 else if (p_sysJournalItem.RTFBody != null && p_sysJournalItem.RTFBody != "")
                 {
@@ -431,12 +430,12 @@ namespace TORTEZA.ExchangeEwsWriter
                     if (string.IsNullOrEmpty(htmlContent))
                     { rtfContainsError = false; htmlContent = ConvertRtfToHtml(p_sysJournalItem.RTFBody, out rtfContainsError); if (string.IsNullOrEmpty(htmlContent)) rtfContainsError = true; }
                     if (!rtfContainsError && !string.IsNullOrEmpty(htmlContent))
-                        task.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
+                        journal.Body = new Independentsoft.Exchange.Body(htmlContent, BodyType.Html);
                     else
                     {
                         using RichTextBox textBox = new RichTextBox();
                         textBox.Rtf = p_sysJournalItem.RTFBody;
-                        task.Body = new Independentsoft.Exchange.Body(textBox.Text);
+                        journal.Body = new Independentsoft.Exchange.Body(textBox.Text);
                     }
                 }
 
@@ -444,12 +443,12 @@ namespace TORTEZA.ExchangeEwsWriter
                 {
                     if (p_sysJournalItem.Body != null && p_sysJournalItem.Body != "")
                     {
-                        task.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysJournalItem.Body,""));
+                        journal.Body = new Independentsoft.Exchange.Body(regEx.Replace(p_sysJournalItem.Body,""));
                     }
                        
                 }
                 if (p_sysJournalItem.Type != null && p_sysJournalItem.Type != "")
-                    task.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
+                    journal.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
 
                 if (p_sysJournalItem.Companies != null && p_sysJournalItem.Companies != "")
                 {
@@ -458,42 +457,42 @@ namespace TORTEZA.ExchangeEwsWriter
                     string[] companies = p_sysJournalItem.Companies.Split(new Char[] {':'}, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string company in companies)
                     {
-                        task.Companies.Add(regEx.Replace(company,replacement));
+                        journal.Companies.Add(regEx.Replace(company,replacement));
                     }
                 }
 
                 if (p_sysJournalItem.Subject != null && p_sysJournalItem.Subject != "")
                 {
-                    task.Subject = p_sysJournalItem.Subject;
-                    task.Subject = regEx.Replace(task.Subject,replacement);
+                    journal.Subject = p_sysJournalItem.Subject;
+                    journal.Subject = regEx.Replace(journal.Subject,replacement);
                 }
                     
                 // Zero is copied. Negative durations are not.
                 if (p_sysJournalItem.Duration >= 0)
-                    task.Duration = p_sysJournalItem.Duration; 
+                    journal.Duration = p_sysJournalItem.Duration; 
 
                 if(p_sysJournalItem.Start > DateTime.MinValue)
-                    task.StartTime = p_sysJournalItem.Start;
+                    journal.StartTime = p_sysJournalItem.Start;
                 if (p_sysJournalItem.End > DateTime.MinValue)
-                    task.EndTime = p_sysJournalItem.End;
+                    journal.EndTime = p_sysJournalItem.End;
                 else
                 {
                     // With no End, end is derived from start. For example a start of 10:00 and
                     // Duration 45 gives 10:45. This uses the raw Duration even when it was not
                     // copied above.
-                    task.EndTime = task.StartTime.AddMinutes(p_sysJournalItem.Duration);
+                    journal.EndTime = journal.StartTime.AddMinutes(p_sysJournalItem.Duration);
                 }
                 if (p_sysJournalItem.Private == true)
-                    task.IsPrivate = true;
+                    journal.IsPrivate = true;
                 else
-                    task.IsPrivate = false;
+                    journal.IsPrivate = false;
                 if (p_sysJournalItem.ReminderSet == true)
                 {
-                    task.ReminderIsSet = true;
+                    journal.ReminderIsSet = true;
                     // ReminderIsSet is true whenever ReminderSet is, but the minutes are only
                     // copied when positive.
                     if (p_sysJournalItem.ReminderMinutesBeforeStart > 0)
-                        task.ReminderMinutesBeforeStart = p_sysJournalItem.ReminderMinutesBeforeStart;
+                        journal.ReminderMinutesBeforeStart = p_sysJournalItem.ReminderMinutesBeforeStart;
                 }
                 if (p_sysJournalItem.FlagStatus > 0)
                 {
@@ -508,24 +507,24 @@ namespace TORTEZA.ExchangeEwsWriter
                 if (p_sysJournalItem.FlagDueBy > DateTime.MinValue)
                     flag.DueDate = p_sysJournalItem.FlagDueBy;
                 if (p_sysJournalItem.FlagStatus > 0 || p_sysJournalItem.FlagDueBy > DateTime.MinValue)
-                    task.Flag = flag;
+                    journal.Flag = flag;
 
                 if (p_sysJournalItem.Type != null && p_sysJournalItem.Type != "")
-                    task.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
+                    journal.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
 
                 if (p_sysJournalItem.TypeDescription != null && p_sysJournalItem.TypeDescription != "")
-                    task.TypeDescription = p_sysJournalItem.TypeDescription;
+                    journal.TypeDescription = p_sysJournalItem.TypeDescription;
 
                 // Contacts are added only as a single entry. A ';'-separated list is left out
                 // entirely.
                 if (p_sysJournalItem.Contacts != null && !p_sysJournalItem.Contacts.Contains(";"))
-                    task.Contacts.Add(p_sysJournalItem.Contacts);
+                    journal.Contacts.Add(p_sysJournalItem.Contacts);
 
                 // Without its own TypeDescription, the journal takes Type as its description.
                 if (p_sysJournalItem.Type != null && p_sysJournalItem.Type != "")
                 {
-                    task.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
-                    task.TypeDescription = task.TypeDescription ?? task.Type;
+                    journal.Type = regEx.Replace(p_sysJournalItem.Type,replacement);
+                    journal.TypeDescription = journal.TypeDescription ?? journal.Type;
                 }
 
                 if (p_sysJournalItem.Categories != null)
@@ -542,7 +541,7 @@ namespace TORTEZA.ExchangeEwsWriter
                             if (newString != "")
                             {
                                 newString = regEx.Replace(newString,replacement);
-                                task.Categories.Add(newString);
+                                journal.Categories.Add(newString);
                             }
 
                         }
@@ -554,7 +553,7 @@ namespace TORTEZA.ExchangeEwsWriter
                 m_objLogFile.LogError("EwsEngine", "convertJournalItemToEwsJournal", Ex.Message);
                 m_objLogFile.LogError("EwsEngine", "convertJournalItemToEwsJournal", Ex.StackTrace);
             }
-            return task;
+            return journal;
         }
     }
 }

@@ -296,11 +296,11 @@ namespace TORTEZA.ExchangeEwsWriter
 
             try
             {
-                using DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
-                using DirectorySearcher m_searcher = new DirectorySearcher("(&(mailnickname=*)(objectCategory=person))");
-                m_searcher.SearchRoot = m_directoryEntry;
-                m_searcher.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-                using SearchResultCollection accountResults = m_searcher.FindAll();
+                using DirectoryEntry directoryEntry = new DirectoryEntry(ldapLink, username, password);
+                using DirectorySearcher searcher = new DirectorySearcher("(&(mailnickname=*)(objectCategory=person))");
+                searcher.SearchRoot = directoryEntry;
+                searcher.SearchScope = System.DirectoryServices.SearchScope.Subtree;
+                using SearchResultCollection accountResults = searcher.FindAll();
                 foreach (System.DirectoryServices.SearchResult accountResult in accountResults)
                 {
                     ResultPropertyCollection accountProperties = accountResult.Properties;
@@ -337,9 +337,9 @@ namespace TORTEZA.ExchangeEwsWriter
                     //second try, using samAccountName
                     string domainAndUsername = null;
                     m_objLogFile.LogError("EwsEngine", "->getUserSMTPAddress(): +  second Try ", "");
-                    using DirectoryEntry m_directoryEntry = new DirectoryEntry(ldapLink, username, password);
-                    using DirectorySearcher m_searcher = new DirectorySearcher(m_directoryEntry,"(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(f_userSAM) + "))", new string[0], System.DirectoryServices.SearchScope.Subtree);
-                    SearchResult result = m_searcher.FindOne();
+                    using DirectoryEntry directoryEntry = new DirectoryEntry(ldapLink, username, password);
+                    using DirectorySearcher searcher = new DirectorySearcher(directoryEntry,"(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(f_userSAM) + "))", new string[0], System.DirectoryServices.SearchScope.Subtree);
+                    SearchResult result = searcher.FindOne();
                         using DirectoryEntry entry = result.GetDirectoryEntry();
                   
                         if (entry.Properties["sAMAccountName"].Value != null) 
@@ -430,9 +430,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     tempFolderName = pathAry[tempInt];
                     flg_Exists = false;
                     destinationFolderID = null;
-                    int nTF = tempFolderName.Length;
-
-                    if (nTF > 255)
+                    if (tempFolderName.Length > 255)
                         tempFolderName = pathAry[tempInt] = tempFolderName.Substring(0, 255);
 
                     if (parentFolderID != null)
@@ -703,13 +701,10 @@ namespace TORTEZA.ExchangeEwsWriter
 
             try
             {
-                char cItem;
-
                 char[] invalidPathChars = Path.GetInvalidPathChars();
                 foreach (char invalidPathChar in invalidPathChars)
                 {
-                    cItem = invalidPathChar;
-                    if (cItem == '\\')
+                    if (invalidPathChar == '\\')
                         continue;
 
                     p_folderPath = p_folderPath.Replace(invalidPathChar, '_');
