@@ -133,8 +133,8 @@ namespace TORTEZA.ExchangeEwsWriter
                         // example, 14:30:15 on a date becomes 00:00:00 on the same date. The
                         // truncated value is also written back into the source item, so later
                         // readers of p_sysAppointmentItem.Start see midnight.
-                        TimeSpan sp_ts = new TimeSpan(p_sysAppointmentItem.Start.Hour, p_sysAppointmentItem.Start.Minute, p_sysAppointmentItem.Start.Second);
-                        p_sysAppointmentItem.Start = p_sysAppointmentItem.Start.Subtract(sp_ts);
+                        TimeSpan timeOfDay = new TimeSpan(p_sysAppointmentItem.Start.Hour, p_sysAppointmentItem.Start.Minute, p_sysAppointmentItem.Start.Second);
+                        p_sysAppointmentItem.Start = p_sysAppointmentItem.Start.Subtract(timeOfDay);
                         appt.StartTime = p_sysAppointmentItem.Start;
                     }
                     else appt.StartTime = p_sysAppointmentItem.Start;
@@ -375,7 +375,7 @@ namespace TORTEZA.ExchangeEwsWriter
         private Recurrence setRecurrenceForAppointment(AppointmentItem p_sysAppointmentItem)
         {
             Recurrence recurrence = new Recurrence();
-            Month em = Month.January;
+            Month month = Month.January;
             DayOfWeekIndex dayOfWeekIndex = DayOfWeekIndex.First;
             IList<DayOfWeek> days = new List<DayOfWeek>();
 
@@ -475,7 +475,6 @@ namespace TORTEZA.ExchangeEwsWriter
                                 else if (p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.Week_Day.Contains("."))
                                     weekNWeekDay = p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.Week_Day.Split('.');
 
-                                string[] holdweek = new string[weekNWeekDay.Length];
                                 string weekdays = "";
                                 int i = 0;
                                 foreach (string week in weekNWeekDay)
@@ -507,7 +506,6 @@ namespace TORTEZA.ExchangeEwsWriter
                             else
                             {
                                 m_days = getWeekDays(p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.Week_Day, p_sysAppointmentItem.RecurrenceObject);
-                                IList<DayOfWeek> daysss = getWeekDays(p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.WeekDaysInNumber.ToString(), p_sysAppointmentItem.RecurrenceObject);
                                 dayOfWeekIndex = getDayOfWeek((Weeks)p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.Week);
                             }
 
@@ -552,17 +550,17 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             // setMonthForAppointment returns the passed-in January when the source
                             // month is not matched.
-                            em = setMonthForAppointment(p_sysAppointmentItem, em);
-                            recurrence.Pattern = new AbsoluteYearlyRecurrencePattern(em, int.Parse(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.DayOfMonth));
+                            month = setMonthForAppointment(p_sysAppointmentItem, month);
+                            recurrence.Pattern = new AbsoluteYearlyRecurrencePattern(month, int.Parse(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.DayOfMonth));
                         }
                         else
                         {
-                            em = setMonthForAppointment(p_sysAppointmentItem, em);
+                            month = setMonthForAppointment(p_sysAppointmentItem, month);
                             // d_DaysList is declared in the weekly case. Switch sections share one
                             // scope, so it is assigned here before use.
                             d_DaysList = getWeekDays(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.WeekDaysEnum.ToString(), p_sysAppointmentItem.RecurrenceObject);
                             dayOfWeekIndex = getDayOfWeek(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.WeekEnum);
-                            recurrence.Pattern = new RelativeYearlyRecurrencePattern(em, d_DaysList, dayOfWeekIndex);
+                            recurrence.Pattern = new RelativeYearlyRecurrencePattern(month, d_DaysList, dayOfWeekIndex);
                         }
 
                         if (p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.NoEndDate)

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using Independentsoft.Exchange;
 using Logger;
-using System.Diagnostics;
 
 namespace TORTEZA.ExchangeEwsWriter
 {
@@ -17,8 +16,8 @@ namespace TORTEZA.ExchangeEwsWriter
         private void addEmbededAttachment(Independentsoft.Exchange.ItemId p_ItemId, TORTEZA.SysMessagingItems.Attachment p_attachment, AttachmentId ID)
         {
 
-            FileAttachment fileAttachment06 = null;
-            ItemAttachment itemAttachment06 = null;
+            FileAttachment fileAttachment = null;
+            ItemAttachment itemAttachment = null;
 
             try
             {
@@ -33,18 +32,18 @@ namespace TORTEZA.ExchangeEwsWriter
                         case "torteza.sysmessagingitems.contactitem":
                             var objItemContact = (TORTEZA.SysMessagingItems.ContactItem)p_attachment.EmbeddedMessage;
                             Contact contact = convertContactItemToEwsContact(objItemContact);
-                            itemAttachment06 = new ItemAttachment(contact);
+                            itemAttachment = new ItemAttachment(contact);
                             // Every item attachment gets a name before creation; "No Name" is used
                             // when none is set after construction.
-                            if (itemAttachment06.Name == null)
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
                             // The id of the new item attachment replaces the incoming ID, so on
                             // the embedded path the ID argument is never read. From here on it is
                             // the parent for the embedded item's own attachments.
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             // Children are added only when both the converted item and the source
                             // item have an attachment list. The converted list is only tested,
                             // never read.
@@ -52,9 +51,8 @@ namespace TORTEZA.ExchangeEwsWriter
                             {
                                 if (objItemContact.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemContact.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemContact.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         // Plain files are attached directly to the new item
                                         // attachment. Embedded items go through addAttachment,
@@ -63,15 +61,15 @@ namespace TORTEZA.ExchangeEwsWriter
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
                                             if (objAttachItem.ContentID != null)
-                                                fileAttachment06.ContentId = objAttachItem.ContentID;
+                                                fileAttachment.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
-                                                fileAttachment06.IsContactPhoto = true;
+                                                fileAttachment.IsContactPhoto = true;
                                             // The parent here is the new attachment's id as a
                                             // string, not p_ItemId.
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -82,31 +80,30 @@ namespace TORTEZA.ExchangeEwsWriter
                         case "torteza.sysmessagingitems.appointmentitem":
                             var objItemAppt = (TORTEZA.SysMessagingItems.AppointmentItem)p_attachment.EmbeddedMessage;
                             Appointment appointment = convertCalenderItemToEwsCalender(objItemAppt);
-                            itemAttachment06 = new ItemAttachment(appointment);
-                            if (itemAttachment06.Name == null)
+                            itemAttachment = new ItemAttachment(appointment);
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             if (appointment.Attachments != null)
                             {
                                 if (objItemAppt.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemAppt.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemAppt.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
                                             if (objAttachItem.ContentID != null)
-                                                fileAttachment06.ContentId = objAttachItem.ContentID;
+                                                fileAttachment.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
-                                                fileAttachment06.IsContactPhoto = true;
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                                fileAttachment.IsContactPhoto = true;
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -117,31 +114,30 @@ namespace TORTEZA.ExchangeEwsWriter
                         case "torteza.sysmessagingitems.noteitem":
                             var objItemNote = (TORTEZA.SysMessagingItems.NoteItem)p_attachment.EmbeddedMessage;
                             Note note = convertNoteItemToEwsNotes(objItemNote);
-                            itemAttachment06 = new ItemAttachment(note);
-                            if (itemAttachment06.Name == null)
+                            itemAttachment = new ItemAttachment(note);
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             if (note.Attachments != null)
                             {
                                 if (objItemNote.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemNote.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemNote.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
                                             if (objAttachItem.ContentID != null)
-                                                fileAttachment06.ContentId = objAttachItem.ContentID;
+                                                fileAttachment.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
-                                                fileAttachment06.IsContactPhoto = true;
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                                fileAttachment.IsContactPhoto = true;
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -152,31 +148,30 @@ namespace TORTEZA.ExchangeEwsWriter
                         case "torteza.sysmessagingitems.journalitem":
                             var objItemJournal = (TORTEZA.SysMessagingItems.JournalItem)p_attachment.EmbeddedMessage;
                             Journal journal = convertJournalItemToEwsJournal(objItemJournal);
-                            itemAttachment06 = new ItemAttachment(journal);
-                            if (itemAttachment06.Name == null)
+                            itemAttachment = new ItemAttachment(journal);
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             if (journal.Attachments != null)
                             {
                                 if (objItemJournal.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemJournal.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemJournal.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
                                             if (objAttachItem.ContentID != null)
-                                                fileAttachment06.ContentId = objAttachItem.ContentID;
+                                                fileAttachment.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
-                                                fileAttachment06.IsContactPhoto = true;
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                                fileAttachment.IsContactPhoto = true;
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -187,31 +182,30 @@ namespace TORTEZA.ExchangeEwsWriter
                         case "torteza.sysmessagingitems.taskitem":
                             var objItemTask = (TORTEZA.SysMessagingItems.TaskItem)p_attachment.EmbeddedMessage;
                             Task task = convertTaskItemToEwsTask(objItemTask);
-                            itemAttachment06 = new ItemAttachment(task);
-                            if (itemAttachment06.Name == null)
+                            itemAttachment = new ItemAttachment(task);
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             if (task.Attachments != null)
                             {
                                 if (objItemTask.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemTask.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemTask.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
                                             if (objAttachItem.ContentID != null)
-                                                fileAttachment06.ContentId = objAttachItem.ContentID;
+                                                fileAttachment.ContentId = objAttachItem.ContentID;
                                             if (objAttachItem.AttachmentContactPhoto)
-                                                fileAttachment06.IsContactPhoto = true;
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                                fileAttachment.IsContactPhoto = true;
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -220,36 +214,35 @@ namespace TORTEZA.ExchangeEwsWriter
                             }
                             break;
                         case "torteza.sysmessagingitems.mail":
-                            var objItemISOMAIL = (TORTEZA.SysMessagingItems.Mail)p_attachment.EmbeddedMessage;
-                            Independentsoft.Exchange.Message message = convertGenericMessageToMessage(objItemISOMAIL);
+                            var objItemMail = (TORTEZA.SysMessagingItems.Mail)p_attachment.EmbeddedMessage;
+                            Independentsoft.Exchange.Message message = convertGenericMessageToMessage(objItemMail);
                             // The embedded mail is stored with the read flag added to whatever
                             // flags the conversion produced.
                             message.MessageFlags.Add(Independentsoft.Exchange.MessageFlag.IsRead);
-                            itemAttachment06 = new ItemAttachment(message);
-                            if (itemAttachment06.Name == null)
+                            itemAttachment = new ItemAttachment(message);
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             // Unlike the cases above, this case and the distribution list case
                             // test only the source list. They always copy ContentID, even when it
                             // is null, and never set IsContactPhoto.
-                            if (objItemISOMAIL.Attachments != null)
+                            if (objItemMail.Attachments != null)
                             {
-                                if (objItemISOMAIL.Attachments != null)
+                                if (objItemMail.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemISOMAIL.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemMail.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
-                                            fileAttachment06.ContentId = objAttachItem.ContentID;
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                            fileAttachment.ContentId = objAttachItem.ContentID;
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -260,28 +253,27 @@ namespace TORTEZA.ExchangeEwsWriter
                         case "torteza.sysmessagingitems.distlistitem":
                             var objItemContactGroup = (TORTEZA.SysMessagingItems.DistListItem)p_attachment.EmbeddedMessage;
                             DistributionList distlist = convertDistListItemToEwsContactGroup(objItemContactGroup);
-                            itemAttachment06 = new ItemAttachment(distlist);
-                            if (itemAttachment06.Name == null)
+                            itemAttachment = new ItemAttachment(distlist);
+                            if (itemAttachment.Name == null)
                             {
-                                itemAttachment06.Name = "No Name";
+                                itemAttachment.Name = "No Name";
 
                             }
-                            ID = m_services.CreateAttachment(itemAttachment06, p_ItemId);
+                            ID = m_services.CreateAttachment(itemAttachment, p_ItemId);
                             if (objItemContactGroup.Attachments != null)
                             {
                                 if (objItemContactGroup.Attachments != null)
                                 {
-                                    foreach (TORTEZA.SysMessagingItems.Attachment attachment in objItemContactGroup.Attachments)
+                                    foreach (TORTEZA.SysMessagingItems.Attachment objAttachItem in objItemContactGroup.Attachments)
                                     {
-                                        TORTEZA.SysMessagingItems.Attachment objAttachItem = attachment;
                                         string str = objAttachItem.FileName;
                                         if (objAttachItem != null && !objAttachItem.IsEmbeded)
                                         {
                                             if (objAttachItem.AsArray != null)
-                                                fileAttachment06 = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
+                                                fileAttachment = new Independentsoft.Exchange.FileAttachment(objAttachItem.AsArray, objAttachItem.FileName);
                                             else continue;
-                                            fileAttachment06.ContentId = objAttachItem.ContentID;
-                                            m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                                            fileAttachment.ContentId = objAttachItem.ContentID;
+                                            m_services.CreateAttachment(fileAttachment, ID.ToString());
                                         }
                                         else
                                             addAttachment(ID, objAttachItem);
@@ -294,9 +286,9 @@ namespace TORTEZA.ExchangeEwsWriter
                 else
                 {
                     // A plain file is created under ID, and p_ItemId is not used on this path.
-                    fileAttachment06 = new FileAttachment(p_attachment.AsArray, p_attachment.FileName);
-                    fileAttachment06.ContentId = p_attachment.ContentID;
-                    m_services.CreateAttachment(fileAttachment06, ID.ToString());
+                    fileAttachment = new FileAttachment(p_attachment.AsArray, p_attachment.FileName);
+                    fileAttachment.ContentId = p_attachment.ContentID;
+                    m_services.CreateAttachment(fileAttachment, ID.ToString());
                 }
             }           
 
@@ -307,12 +299,6 @@ namespace TORTEZA.ExchangeEwsWriter
                 // server.
                 m_objLogFile.LogError("EwsEngine", "addEmbededAttachment", ex.Message);
                 m_objLogFile.LogError("EwsEngine", "addEmbededAttachment", ex.StackTrace);
-
-                //Get line no in which error occurres
-                StackTrace stackTrace = new StackTrace(ex, true);
-                StackFrame stackFrame = stackTrace.GetFrame(0);
-                // GetFileLineNumber returns 0 when the frame has no symbol information.
-                int intLineNo = stackFrame.GetFileLineNumber();
 
                 // Only this exact server text counts as busy; any other error is logged and
                 // swallowed. The one-minute wait below runs on every busy error, even when
@@ -425,8 +411,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                 // The child call gets an item id built from the new attachment
                                 // id, as in every case. Embedded children are created under
                                 // p_ItemId, while plain files use attachID.
-                                Independentsoft.Exchange.ItemId nitemId = new Independentsoft.Exchange.ItemId(attachID.ToString());
-                                addEmbededAttachment(nitemId, attachment, attachID);
+                                addEmbededAttachment(new Independentsoft.Exchange.ItemId(attachID.ToString()), attachment, attachID);
                             }
                         }
 
@@ -449,8 +434,8 @@ namespace TORTEZA.ExchangeEwsWriter
 
                     case "torteza.sysmessagingitems.distlistitem":
                         var objItemContactGroup = (TORTEZA.SysMessagingItems.DistListItem)p_objAttachment.EmbeddedMessage;
-                        DistributionList clistg = convertDistListItemToEwsContactGroup(objItemContactGroup);
-                        itemAttachment = new ItemAttachment(clistg);
+                        DistributionList distlist = convertDistListItemToEwsContactGroup(objItemContactGroup);
+                        itemAttachment = new ItemAttachment(distlist);
                         attachID = m_services.CreateAttachment(itemAttachment, p_attachID.ToString());
                         if (objItemContactGroup.Attachments != null)
                         {
@@ -471,8 +456,8 @@ namespace TORTEZA.ExchangeEwsWriter
             {
                 // Failures are logged and not rethrown. If the item attachment was created before
                 // the failure, its id is still returned.
-                m_objLogFile.LogError("EwsEngine", "addAttachment_2", exc.Message);
-                m_objLogFile.LogError("EwsEngine", "addAttachment_2", exc.StackTrace);
+                m_objLogFile.LogError("EwsEngine", "addAttachment", exc.Message);
+                m_objLogFile.LogError("EwsEngine", "addAttachment", exc.StackTrace);
             }
             // Null means no item attachment was created, either because the type is not handled or
             // because conversion or creation failed.

@@ -19,7 +19,6 @@ using Folder = Independentsoft.Exchange.Folder;
 using Message = Independentsoft.Exchange.Message;
 using Task = Independentsoft.Exchange.Task;
 using ArrayList = System.Collections.ArrayList;
-using Category = Independentsoft.Exchange.Category;
 using TORTEZA.SysMessagingItems;
 using System.Security.Permissions;
 
@@ -36,9 +35,7 @@ namespace TORTEZA.ExchangeEwsWriter
             string tempBody = "";
             
             EmailAddress tempMailbox;
-            Category tempCategories;
             tempMailbox = new EmailAddress();
-            tempCategories = new Category();
             f_tempMessage.From = new Mailbox();
 
             char[] charSeparators = new char[] { ';' };
@@ -320,16 +317,16 @@ namespace TORTEZA.ExchangeEwsWriter
                     // Sensitivity values outside 0 to 3 leave the library default.
                     switch (p_tempMail.Sensitivity)
                     {
-                        case 0:
+                        case TORTEZA.SysMessagingItems.Enumerations.MailSensitivity.Normal:
                             f_tempMessage.Sensitivity = Sensitivity.Normal;
                             break;
-                        case 1:
+                        case TORTEZA.SysMessagingItems.Enumerations.MailSensitivity.Private:
                             f_tempMessage.Sensitivity = Sensitivity.Private;
                             break;
-                        case 2:
+                        case TORTEZA.SysMessagingItems.Enumerations.MailSensitivity.Personal:
                             f_tempMessage.Sensitivity = Sensitivity.Personal;
                             break;
-                        case 3:
+                        case TORTEZA.SysMessagingItems.Enumerations.MailSensitivity.Confidential:
                             f_tempMessage.Sensitivity = Sensitivity.Confidential;
                             break;
                     }
@@ -443,7 +440,6 @@ namespace TORTEZA.ExchangeEwsWriter
                 finally
                 {
                     tempMailbox = null;
-                    tempCategories = null;
                 }
             }
             return f_tempMessage;

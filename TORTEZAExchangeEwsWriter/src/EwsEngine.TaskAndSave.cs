@@ -27,8 +27,8 @@ namespace TORTEZA.ExchangeEwsWriter
 
                 // DateTime.MinValue means "not set" in the source, so those dates are left
                 // unassigned on the EWS task.
-                if (p_sysTaskItem.CommonEnd != DateTime.MinValue) task.CommonEndDate = (DateTime)p_sysTaskItem.CommonEnd;
-                if (p_sysTaskItem.CommonStart != DateTime.MinValue) task.CommonStartDate = (DateTime)p_sysTaskItem.CommonStart;
+                if (p_sysTaskItem.CommonEnd != DateTime.MinValue) task.CommonEndDate = p_sysTaskItem.CommonEnd;
+                if (p_sysTaskItem.CommonStart != DateTime.MinValue) task.CommonStartDate = p_sysTaskItem.CommonStart;
                 if (p_sysTaskItem.Companies != null && p_sysTaskItem.Companies != "")
                 {
                     task.Companies.Add(regEx.Replace(p_sysTaskItem.Companies, replacement));
@@ -39,10 +39,10 @@ namespace TORTEZA.ExchangeEwsWriter
                 else if (p_sysTaskItem.RTFBody != null && p_sysTaskItem.RTFBody != "")
                 {
                     bool exception = false;
-                    MailManipulator msg = new MailManipulator();
+                    MailManipulator objMailManipulator = new MailManipulator();
                     // Two converters are tried in turn. If both give an empty string, the RTF is
                     // read into a RichTextBox and its plain text is used.
-                    string Html = msg.Convert_RTF_to_HTML_UsingAspose(p_sysTaskItem.RTFBody);
+                    string Html = objMailManipulator.Convert_RTF_to_HTML_UsingAspose(p_sysTaskItem.RTFBody);
                     if (string.IsNullOrEmpty(Html))
                     {
                         exception = false;
@@ -75,10 +75,10 @@ namespace TORTEZA.ExchangeEwsWriter
                 else task.IsTeamTask = false;
                 // Importance values of -2 or lower leave the EWS default in place. Values 0..2 map
                 // to Low, Normal and High. Any other value above -2 maps to None.
-                if ((int)p_sysTaskItem.Importance > -2)
+                if (p_sysTaskItem.Importance > -2)
                 {
 
-                    switch ((int)p_sysTaskItem.Importance)
+                    switch (p_sysTaskItem.Importance)
                     {
                         case 0:
                             task.Importance = Importance.Low;
@@ -142,9 +142,9 @@ namespace TORTEZA.ExchangeEwsWriter
                 {
                     // The reminder time is written twice: once as a raw MAPI next-reminder
                     // property in UTC, and once through ReminderTime.
-                    task.ExtendedProperties.Add(new Independentsoft.Exchange.ExtendedProperty(Independentsoft.Exchange.MapiPropertyTag.PR_CAL_REMINDER_NEXT_TIME, ((DateTime)p_sysTaskItem.ReminderTime).ToUniversalTime()));
+                    task.ExtendedProperties.Add(new Independentsoft.Exchange.ExtendedProperty(Independentsoft.Exchange.MapiPropertyTag.PR_CAL_REMINDER_NEXT_TIME, p_sysTaskItem.ReminderTime.ToUniversalTime()));
 
-                    task.ReminderTime = (DateTime)p_sysTaskItem.ReminderTime;
+                    task.ReminderTime = p_sysTaskItem.ReminderTime;
 
                 }
                 if (p_sysTaskItem.Subject != null && p_sysTaskItem.Subject != "")
@@ -161,12 +161,12 @@ namespace TORTEZA.ExchangeEwsWriter
                         }
                     }
                     else
-                        task.Subject = (strSubject);
+                        task.Subject = strSubject;
                 }
-                if (p_sysTaskItem.DueDate > DateTime.MinValue) task.DueDate = (DateTime)p_sysTaskItem.DueDate;
+                if (p_sysTaskItem.DueDate > DateTime.MinValue) task.DueDate = p_sysTaskItem.DueDate;
                 // The start date is copied only when it is set and differs from the due date.
-                if (p_sysTaskItem.StartDate > DateTime.MinValue && p_sysTaskItem.StartDate != (DateTime)task.DueDate) task.StartDate = (DateTime)p_sysTaskItem.StartDate;
-                if (p_sysTaskItem.EndDate > DateTime.MinValue && p_sysTaskItem.StartDate != (DateTime)task.DueDate) { task.CommonEndDate = (DateTime)task.DueDate; }
+                if (p_sysTaskItem.StartDate > DateTime.MinValue && p_sysTaskItem.StartDate != task.DueDate) task.StartDate = p_sysTaskItem.StartDate;
+                if (p_sysTaskItem.EndDate > DateTime.MinValue && p_sysTaskItem.StartDate != task.DueDate) { task.CommonEndDate = task.DueDate; }
 
 
                 if (p_sysTaskItem.IsRecurring)
@@ -195,7 +195,7 @@ namespace TORTEZA.ExchangeEwsWriter
                 }
                 // Zero keeps the EWS default, so a task at 0% complete is never sent an explicit
                 // value.
-                if (p_sysTaskItem.PercentComplete > 0) task.PercentComplete = (double)p_sysTaskItem.PercentComplete;
+                if (p_sysTaskItem.PercentComplete > 0) task.PercentComplete = p_sysTaskItem.PercentComplete;
             }
             catch (Exception Ex)
             {
@@ -227,15 +227,15 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             if (p_sysTaskItem.ObjectRecurrence.DailyRecurrence.Occurrence > 0)
                             {
-                                rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.DailyRecurrence.Occurrence);
+                                rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.DailyRecurrence.Occurrence);
                             }
-                            else rec.Range = new NoEndRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
+                            else rec.Range = new NoEndRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
                         }
                         else if (p_sysTaskItem.ObjectRecurrence.DailyRecurrence.EndAfter)
-                            rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.DailyRecurrence.Occurrence);
+                            rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.DailyRecurrence.Occurrence);
                         else
                         {
-                            if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue) rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
+                            if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue) rec.Range = new EndDateRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                         }
                         break;
                     case RecType.REC_TYPE_WEEKLY:
@@ -245,15 +245,15 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             if (p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Occurrence > 0)
                             {
-                                rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Occurrence);
+                                rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Occurrence);
                             }
-                            else rec.Range = new NoEndRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
+                            else rec.Range = new NoEndRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
                         }
                         else if (p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.EndAfter)
                         {
                             if (p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Occurrence > 0)
                             {
-                                rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Occurrence);
+                                rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.WeeklyRecurrence.Occurrence);
                             }
                         }
                         else
@@ -261,12 +261,12 @@ namespace TORTEZA.ExchangeEwsWriter
                             // The end date is used only when it is not before the start. Otherwise
                             // the due date is the fallback end, and failing that the range has no
                             // end.
-                            if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue && p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate <= (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate)
-                                rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
+                            if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue && p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate <= p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate)
+                                rec.Range = new EndDateRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                             else if (p_sysTaskItem.DueDate > DateTime.MinValue && p_sysTaskItem.DueDate > p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate)
-                                rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.DueDate);
+                                rec.Range = new EndDateRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.DueDate);
                             else
-                                rec.Range = new NoEndRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
+                                rec.Range = new NoEndRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
                         }
                         break;
                     case RecType.REC_TYPE_MONTHLY:
@@ -326,18 +326,18 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             if (p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.Occurrence > 0)
                             {
-                                rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.Occurrence);
+                                rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.Occurrence);
                             }
-                            else rec.Range = new NoEndRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
+                            else rec.Range = new NoEndRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
                         }
                         else
                         {
                             if (p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.EndAfter)
                             {
-                                rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.Occurrence);
+                                rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.MonthlyRecurrence.Occurrence);
                             }
                             else if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue)
-                                rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
+                                rec.Range = new EndDateRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                         }
                         break;
                     case RecType.REC_TYPE_YEARLY:
@@ -357,14 +357,14 @@ namespace TORTEZA.ExchangeEwsWriter
                         {
                             if (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.Occurrence > 0)
                             {
-                                rec.Range = new NumberedRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.Occurrence);
+                                rec.Range = new NumberedRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.Occurrence);
                             }
-                            else rec.Range = new NoEndRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
+                            else rec.Range = new NoEndRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate);
                         }
                         else
                         {
                             if (p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate > DateTime.MinValue)
-                                rec.Range = new EndDateRecurrenceRange((DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, (DateTime)p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
+                                rec.Range = new EndDateRecurrenceRange(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, p_sysTaskItem.ObjectRecurrence.RecurrenceEndDate);
                         }
                         break;
                 }
@@ -386,9 +386,6 @@ namespace TORTEZA.ExchangeEwsWriter
         private bool saveItem(Independentsoft.Exchange.Item genericItem, Independentsoft.Exchange.FolderId p_currentFolderId, TORTEZA.SysMessagingItems.GenericMessageItem f_genMsgItem, Boolean p_bLoadEml)
         {
             
-                Independentsoft.Exchange.Item csvItem = genericItem;
-                Independentsoft.Exchange.Folder existingFolder = null;
-                Independentsoft.Exchange.Folder currentSubFolder = null;
                 Independentsoft.Exchange.ItemId ItemId = new ItemId();
                 Independentsoft.Exchange.Response response = null;
                 bool blnSaveStatus = false;
@@ -407,14 +404,14 @@ namespace TORTEZA.ExchangeEwsWriter
                             {
                                 break;
                             }
-                            ItemId = m_services.CreateItem(csvItem, p_currentFolderId);
+                            ItemId = m_services.CreateItem(genericItem, p_currentFolderId);
                             blnSaveStatus = true;
                             break;
                         }
                         catch (Independentsoft.Exchange.ServiceRequestException svcReqExp)
                         {
                             RetryCount++;
-                            m_objLogFile.LogError("EwsEngine", "Save Item", csvItem.Subject);
+                            m_objLogFile.LogError("EwsEngine", "Save Item", genericItem.Subject);
                             // The busy check matches the server's message text exactly. A reworded
                             // or localised message falls through to the other branches.
                             if (svcReqExp.Message.Contains("The server cannot service this request right now. Try again later."))
@@ -425,7 +422,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                 Thread.Sleep(60000);
                                 try
                                 {
-                                    ItemId = m_services.CreateItem(csvItem, p_currentFolderId);
+                                    ItemId = m_services.CreateItem(genericItem, p_currentFolderId);
                                     blnSaveStatus = true;
                                     m_objLogFile.LogError("EwsEngine", "Save Item", "=====SUCESS");
 
@@ -462,7 +459,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                         {
                                             case "Independentsoft.Exchange.Task":
 
-                                                ItemId = m_services.CreateItem(csvItem, Independentsoft.Exchange.StandardFolder.Tasks);
+                                                ItemId = m_services.CreateItem(genericItem, Independentsoft.Exchange.StandardFolder.Tasks);
                                                 response = m_services.MoveItem(ItemId, p_currentFolderId);
                                                 // MoveItem returns the moved item under a new id.
                                                 // The id from CreateItem would point at the copy
@@ -472,35 +469,34 @@ namespace TORTEZA.ExchangeEwsWriter
                                                 break;
                                             case "Independentsoft.Exchange.Contact":
                                             case "Independentsoft.Exchange.DistributionList":
-                                                ItemId = m_services.CreateItem(csvItem, Independentsoft.Exchange.StandardFolder.Contacts);
+                                                ItemId = m_services.CreateItem(genericItem, Independentsoft.Exchange.StandardFolder.Contacts);
                                                 response = m_services.MoveItem(ItemId, p_currentFolderId);
                                                 ItemId = ((Independentsoft.Exchange.ItemInfoResponse)response).Items[0].ItemId;
                                                 break;                                 
                                             case "Independentsoft.Exchange.Journal":
-                                                ItemId = m_services.CreateItem(csvItem, Independentsoft.Exchange.StandardFolder.Journal);
+                                                ItemId = m_services.CreateItem(genericItem, Independentsoft.Exchange.StandardFolder.Journal);
                                                 response = m_services.MoveItem(ItemId, p_currentFolderId);
                                                 ItemId = ((Independentsoft.Exchange.ItemInfoResponse)response).Items[0].ItemId;
                                                 break;
                                             case "Independentsoft.Exchange.Notes":
-                                                ItemId = m_services.CreateItem(csvItem, Independentsoft.Exchange.StandardFolder.Notes);
+                                                ItemId = m_services.CreateItem(genericItem, Independentsoft.Exchange.StandardFolder.Notes);
                                                 response = m_services.MoveItem(ItemId, p_currentFolderId);
                                                 ItemId = ((Independentsoft.Exchange.ItemInfoResponse)response).Items[0].ItemId;
                                                 break;
                                             case "Independentsoft.Exchange.Appointment":
                                                 try
                                                 {
-                                                    ItemId = m_services.CreateItem(csvItem, Independentsoft.Exchange.StandardFolder.Calendar);
+                                                    ItemId = m_services.CreateItem(genericItem, Independentsoft.Exchange.StandardFolder.Calendar);
 
                                                 }
                                                 catch (Exception ecalEx)
                                                 {
                                                     // If the calendar create throws, the appointment is
                                                     // sent once more without MeetingTimeZone. This
-                                                    // changes the caller's object, because csvItem and
-                                                    // genericItem are the same instance.
-                                                    Independentsoft.Exchange.Appointment appntItem = (Independentsoft.Exchange.Appointment)csvItem;
+                                                    // changes the caller's object, genericItem.
+                                                    Independentsoft.Exchange.Appointment appntItem = (Independentsoft.Exchange.Appointment)genericItem;
                                                     appntItem.MeetingTimeZone = null;
-                                                    ItemId = m_services.CreateItem((Independentsoft.Exchange.Item)appntItem, Independentsoft.Exchange.StandardFolder.Calendar);
+                                                    ItemId = m_services.CreateItem(appntItem, Independentsoft.Exchange.StandardFolder.Calendar);
                                                 }
 
                                                 if (ItemId != null)
@@ -561,10 +557,7 @@ namespace TORTEZA.ExchangeEwsWriter
                 finally
                 {
                     // These only clear local references. No server object or handle is released.
-                    if ((object)csvItem != null) csvItem = null;
-                    if ((object)existingFolder != null) existingFolder = null;
-                    if ((object)currentSubFolder != null) currentSubFolder = null;
-                    if ((object)response != null) response = null;
+                    if (response != null) response = null;
                 }
             
  
