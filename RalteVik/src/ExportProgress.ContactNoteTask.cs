@@ -25,12 +25,12 @@ namespace RalteVik
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportContact(ContactItem contactObject)
         {
-            var writerParams = default(CreateParams);
-            var folderObj = default(Folder);
+            CreateParams writerParams = null;
+            Folder folderObj = null;
             var successStatus = false;
-            var invoker1 = default(MethodInvoker);
-            var updateMessageCOunt = default(int);
-            var updateProcessBarPer = default(float);
+            MethodInvoker cancelInvoker = null;
+            int updateMessageCount = 0;
+            float updateProgressBarPercentage = 0;
             try
             {
                 writerParams = new CreateParams();
@@ -146,11 +146,11 @@ namespace RalteVik
                             {
                                 if (InvokeRequired)
                                 {
-                                    invoker1 = () =>
+                                    cancelInvoker = () =>
                                     {
                                         Progress_Cancel();
                                     };
-                                    Invoke(invoker1);
+                                    Invoke(cancelInvoker);
                                 }
                             }
                         }
@@ -167,8 +167,8 @@ namespace RalteVik
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
                                 // The single-tier total sums every item kind.
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
+                                updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             {
@@ -185,10 +185,10 @@ namespace RalteVik
                             DEMO_fcontc_counter = DEMO_fcontc_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                                updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 // Failed items pass their source path so the report can list which
                                 // item failed; successes pass null.
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, contactObject.AbsoluteFilePath);
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, contactObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                 UpdateColumnStatus(fcontc_counter, m_UniqueId, 3, contactObject.AbsoluteFilePath);
@@ -203,8 +203,8 @@ namespace RalteVik
                         fcontc_counter = fcontc_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                            UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, contactObject.AbsoluteFilePath);
+                            updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                            UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, contactObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(fcontc_counter, m_UniqueId, 3, contactObject.AbsoluteFilePath);
@@ -216,11 +216,11 @@ namespace RalteVik
                 // items do not move it.
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                    updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     // CalculatePercentage_Filewise turns the running success count into the bar
                     // position.
-                    updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
-                    UpdateProgressbar(updateProcessBarPer);
+                    updateProgressBarPercentage = CalculatePercentage_Filewise(updateMessageCount);
+                    UpdateProgressbar(updateProgressBarPercentage);
                 }
                 StopExportIfDemo();
             }
@@ -234,12 +234,12 @@ namespace RalteVik
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportNote(NoteItem noteObject)
         {
-            var writerParams = default(CreateParams);
-            var folderObj = default(Folder);
+            CreateParams writerParams = null;
+            Folder folderObj = null;
             var successStatus = false;
-            var invoker1 = default(MethodInvoker);
-            var updateMessageCOunt = default(int);
-            var updateProcessBarPer = default(float);
+            MethodInvoker cancelInvoker = null;
+            int updateMessageCount = 0;
+            float updateProgressBarPercentage = 0;
             try
             {
                 writerParams = new CreateParams();
@@ -331,11 +331,11 @@ namespace RalteVik
                             {
                                 if (InvokeRequired)
                                 {
-                                    invoker1 = () =>
+                                    cancelInvoker = () =>
                                     {
                                         Progress_Cancel();
                                     };
-                                    Invoke(invoker1);
+                                    Invoke(cancelInvoker);
                                 }
                             }
                         }
@@ -348,8 +348,8 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
+                                updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             {
@@ -368,8 +368,8 @@ namespace RalteVik
                             DEMO_fnotes_counter = DEMO_fnotes_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, noteObject.AbsoluteFilePath);
+                                updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, noteObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                 UpdateColumnStatus(fnotes_counter, m_UniqueId, 3, noteObject.AbsoluteFilePath);
@@ -383,8 +383,8 @@ namespace RalteVik
                         DEMO_fnotes_counter = DEMO_fnotes_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                            UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, noteObject.AbsoluteFilePath);
+                            updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                            UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, noteObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(fnotes_counter, m_UniqueId, 3, noteObject.AbsoluteFilePath);
@@ -397,9 +397,9 @@ namespace RalteVik
                 {
                     // Notes add snotes_counter to the progress total, so the bar moves for each
                     // successful note.
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                    updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
-                    UpdateProgressbar(updateProcessBarPer);
+                    updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                    updateProgressBarPercentage = CalculatePercentage_Filewise(updateMessageCount);
+                    UpdateProgressbar(updateProgressBarPercentage);
                 }
                 StopExportIfDemo();
             }
@@ -412,12 +412,12 @@ namespace RalteVik
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportTask(TaskItem taskObject)
         {
-            var writerParams = default(CreateParams);
-            var folderObj = default(Folder);
+            CreateParams writerParams = null;
+            Folder folderObj = null;
             var successStatus = false;
-            var invoker1 = default(MethodInvoker);
-            var updateMessageCOunt = default(int);
-            var updateProcessBarPer = default(float);
+            MethodInvoker cancelInvoker = null;
+            int updateMessageCount = 0;
+            float updateProgressBarPercentage = 0;
             try
             {
                 writerParams = new CreateParams();
@@ -509,11 +509,11 @@ namespace RalteVik
                             {
                                 if (InvokeRequired)
                                 {
-                                    invoker1 = () =>
+                                    cancelInvoker = () =>
                                     {
                                         Progress_Cancel();
                                     };
-                                    Invoke(invoker1);
+                                    Invoke(cancelInvoker);
                                 }
                             }
                         }
@@ -526,8 +526,8 @@ namespace RalteVik
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
                                 // Tasks use the same single-tier total as contacts.
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
+                                updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             {
@@ -546,8 +546,8 @@ namespace RalteVik
                             DEMO_ftsk_counter = DEMO_ftsk_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, taskObject.AbsoluteFilePath);
+                                updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, taskObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                 UpdateColumnStatus(ftsk_counter, m_UniqueId, 3, taskObject.AbsoluteFilePath);
@@ -563,8 +563,8 @@ namespace RalteVik
                         DEMO_ftsk_counter = DEMO_ftsk_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                            UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, taskObject.AbsoluteFilePath);
+                            updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                            UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, taskObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(ftsk_counter, m_UniqueId, 3, taskObject.AbsoluteFilePath);
@@ -574,9 +574,9 @@ namespace RalteVik
                 }
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                    updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
-                    UpdateProgressbar(updateProcessBarPer);
+                    updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                    updateProgressBarPercentage = CalculatePercentage_Filewise(updateMessageCount);
+                    UpdateProgressbar(updateProgressBarPercentage);
                 }
                 // Called again after counting so the trial limit is checked with this item
                 // included.

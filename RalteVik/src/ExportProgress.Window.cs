@@ -276,12 +276,12 @@ namespace RalteVik
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportJournal(JournalItem journalObject)
         {
-            var writerParams = default(CreateParams);
-            var folderObj = default(Folder);
+            CreateParams writerParams = null;
+            Folder folderObj = null;
             var successStatus = false;
-            var invoker1 = default(MethodInvoker);
-            var updateMessageCOunt = default(int);
-            var updateProcessBarPer = default(float);
+            MethodInvoker cancelInvoker = null;
+            int updateMessageCount = 0;
+            float updateProgressBarPercentage = 0;
             try
             {
                 writerParams = new CreateParams();
@@ -367,11 +367,11 @@ namespace RalteVik
                             {
                                 if (InvokeRequired)
                                 {
-                                    invoker1 = () =>
+                                    cancelInvoker = () =>
                                     {
                                         Progress_Cancel();
                                     };
-                                    Invoke(invoker1);
+                                    Invoke(cancelInvoker);
                                 }
                             }
                         }
@@ -383,8 +383,8 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
+                                updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             {
@@ -401,8 +401,8 @@ namespace RalteVik
                             DEMO_fjournl_counter = DEMO_fjournl_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, journalObject.AbsoluteFilePath);
+                                updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, journalObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                 UpdateColumnStatus(fjournl_counter, m_UniqueId, 3, journalObject.AbsoluteFilePath);
@@ -416,8 +416,8 @@ namespace RalteVik
                         DEMO_fjournl_counter = DEMO_fjournl_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                            UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, journalObject.AbsoluteFilePath);
+                            updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                            UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, journalObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(fjournl_counter, m_UniqueId, 3, journalObject.AbsoluteFilePath);
@@ -427,9 +427,9 @@ namespace RalteVik
                 }
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                    updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
-                    UpdateProgressbar(updateProcessBarPer);
+                    updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                    updateProgressBarPercentage = CalculatePercentage_Filewise(updateMessageCount);
+                    UpdateProgressbar(updateProgressBarPercentage);
                 }
                 StopExportIfDemo();
             }
@@ -443,12 +443,12 @@ namespace RalteVik
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportDistList(DistListItem distListObject)
         {
-            var writerParams = default(CreateParams);
-            var folderObj = default(Folder);
+            CreateParams writerParams = null;
+            Folder folderObj = null;
             var successStatus = false;
-            var invoker1 = default(MethodInvoker);
-            var updateMessageCOunt = default(int);
-            var updateProcessBarPer = default(float);
+            MethodInvoker cancelInvoker = null;
+            int updateMessageCount = 0;
+            float updateProgressBarPercentage = 0;
             try
             {
                 writerParams = new CreateParams();
@@ -534,11 +534,11 @@ namespace RalteVik
                             {
                                 if (InvokeRequired)
                                 {
-                                    invoker1 = () =>
+                                    cancelInvoker = () =>
                                     {
                                         Progress_Cancel();
                                     };
-                                    Invoke(invoker1);
+                                    Invoke(cancelInvoker);
                                 }
                             }
                         }
@@ -550,8 +550,8 @@ namespace RalteVik
                             m_DemoCounter++;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 1, null);
+                                updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 1, null);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             {
@@ -568,8 +568,8 @@ namespace RalteVik
                             DEMO_fcontc_counter = DEMO_fcontc_counter + 1;
                             if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
-                                updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                                UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, distListObject.AbsoluteFilePath);
+                                updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                                UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, distListObject.AbsoluteFilePath);
                             }
                             else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                 UpdateColumnStatus(fcontc_counter, m_UniqueId, 3, distListObject.AbsoluteFilePath);
@@ -583,8 +583,8 @@ namespace RalteVik
                         DEMO_fcontc_counter = DEMO_fcontc_counter + 1;
                         if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
-                            updateMessageCOunt = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
-                            UpdateColumnStatus(updateMessageCOunt, m_UniqueId, 2, distListObject.AbsoluteFilePath);
+                            updateMessageCount = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
+                            UpdateColumnStatus(updateMessageCount, m_UniqueId, 2, distListObject.AbsoluteFilePath);
                         }
                         else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(fcontc_counter, m_UniqueId, 3, distListObject.AbsoluteFilePath);
@@ -594,9 +594,9 @@ namespace RalteVik
                 }
                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
-                    updateMessageCOunt = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
-                    updateProcessBarPer = CalculatePercentage_Filewise(updateMessageCOunt);
-                    UpdateProgressbar(updateProcessBarPer);
+                    updateMessageCount = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
+                    updateProgressBarPercentage = CalculatePercentage_Filewise(updateMessageCount);
+                    UpdateProgressbar(updateProgressBarPercentage);
                 }
                 StopExportIfDemo();
             }

@@ -33,7 +33,7 @@ namespace RalteVik
             }
             catch (Exception ex)
             {
-                m_LogObj.LogError("Export_Progress", "p_IReaderObj_eGetFolder", ex);
+                m_LogObj.LogError("Export_Progress", "p_IReaderObj_eGetMail", ex);
                 
             }
         }
@@ -141,47 +141,39 @@ namespace RalteVik
                 // An object that is not a GenericMessageItem makes this cast throw; the error is
                 // logged below.
                 GenericMessageItem objGenericMsgItem = (GenericMessageItem)p_ObjectItem;
-                IPMClassType IPMClassTypeValue = objGenericMsgItem.m_objIPMClassType;
 
                 // Reader events may arrive on more than one thread, so exports run one at a time;
                 // the writers, the folder pool and the success and failure counters are shared.
                 lock (lock_object)
                 {
-                    switch (IPMClassTypeValue)
+                    switch (objGenericMsgItem.m_objIPMClassType)
                     {
                         case IPMClassType.IPM_Mail:
-                            Mail objemail = (Mail)objGenericMsgItem;
-                            ExportMail(objemail);
+                            ExportMail((Mail)objGenericMsgItem);
                             break;
 
                         case IPMClassType.IPM_Appointment:
-                            AppointmentItem objCalender = (AppointmentItem)p_ObjectItem;
-                            ExportCalender(objCalender);
+                            ExportCalender((AppointmentItem)p_ObjectItem);
                             break;
 
                         case IPMClassType.IPM_Contacts:
-                            ContactItem objContacts = (ContactItem)p_ObjectItem;
-                            ExportContact(objContacts);
+                            ExportContact((ContactItem)p_ObjectItem);
                             break;
 
                         case IPMClassType.IPM_Task:
-                            TaskItem objTasks = (TaskItem)objGenericMsgItem;
-                            ExportTask(objTasks);
+                            ExportTask((TaskItem)objGenericMsgItem);
                             break;
 
                         case IPMClassType.IPM_Journal:
-                            JournalItem objJournal = (JournalItem)objGenericMsgItem;
-                            ExportJournal(objJournal);
+                            ExportJournal((JournalItem)objGenericMsgItem);
                             break;
 
                         case IPMClassType.IPM_Notes:
-                            NoteItem objNote = (NoteItem)objGenericMsgItem;
-                            ExportNote(objNote);
+                            ExportNote((NoteItem)objGenericMsgItem);
                             break;
 
                         case IPMClassType.IPM_DistributionList:
-                            DistListItem objDistList = (DistListItem)objGenericMsgItem;
-                            ExportDistList(objDistList);
+                            ExportDistList((DistListItem)objGenericMsgItem);
                             break;
 
                         // Sticky notes, activities and posts are skipped and are not counted as a
@@ -213,7 +205,6 @@ namespace RalteVik
             { 
             CreateParams ObjCreateParams = null;
             Folder f_objFolder = null;
-            int f_rowCount = 1;
             bool f_isSuccessInAddingItem=false;
             long totalAttachmentSize = 0;
             try
@@ -550,7 +541,6 @@ namespace RalteVik
         {
             CreateParams ObjCreateParams = null;
             Folder f_objFolder = null;
-            int f_rowCount = 1;
             bool f_isSuccessInAddingItem = false;
             try
             {
