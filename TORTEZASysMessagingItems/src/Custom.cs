@@ -58,13 +58,10 @@ namespace TORTEZA.SysMessagingItems
         /// </summary> 
         public void Dispose()
         {
-            if (this != null)
-            {
-                // Only the two date strings are cleared here. Duration keeps its value, so reading
-                // it after Dispose still returns the last number set.
-                m_strRepeatStartDates = null;
-                m_strRepeatEndDates = null;
-            }
+            // Only the two date strings are cleared here. Duration keeps its value, so reading
+            // it after Dispose still returns the last number set.
+            m_strRepeatStartDates = null;
+            m_strRepeatEndDates = null;
         }
 
         #endregion
