@@ -11,9 +11,9 @@ namespace Tests
         public void RtfConversionGivesNullForWhatIsNotRtf()
         {
             MailManipulator manipulator = new MailManipulator();
-            Assert.Null(manipulator.Convert_RTF_to_HTML_UsingAspose("just text"));
-            Assert.Null(manipulator.Convert_RTF_to_HTML_UsingAspose(null));
-            Assert.Contains("<strong>bold</strong>", manipulator.Convert_RTF_to_HTML_UsingAspose(@"{\rtf1\ansi \b bold\b0\par}"));
+            Assert.Null(manipulator.Convert_RTF_to_HTML("just text"));
+            Assert.Null(manipulator.Convert_RTF_to_HTML(null));
+            Assert.Contains("<strong>bold</strong>", manipulator.Convert_RTF_to_HTML(@"{\rtf1\ansi \b bold\b0\par}"));
         }
 
         [Fact]

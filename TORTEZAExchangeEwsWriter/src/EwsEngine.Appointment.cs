@@ -49,10 +49,10 @@ namespace TORTEZA.ExchangeEwsWriter
                     {
                         bool functionFailed = false;
                         MailManipulator objMailmanipulator = new MailManipulator();
-                        // The Aspose conversion is tried first. A null result is the only thing
+                        // The MailManipulator conversion is tried first. A null result is the only thing
                         // that triggers the second converter; an empty string skips it and goes
                         // straight to the RichTextBox fallback.
-                        string strbody = objMailmanipulator.Convert_RTF_to_HTML_UsingAspose(p_sysAppointmentItem.RTFBody);
+                        string strbody = objMailmanipulator.Convert_RTF_to_HTML(p_sysAppointmentItem.RTFBody);
                         if (strbody == null)
                         {
                             functionFailed = false;

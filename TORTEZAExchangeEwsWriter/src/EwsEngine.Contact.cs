@@ -36,7 +36,7 @@ namespace TORTEZA.ExchangeEwsWriter
 					TORTEZA.MessagingHelper.MailManipulator objHelper = new TORTEZA.MessagingHelper.MailManipulator();
 					// The first RTF to HTML conversion is tried here. If it returns null or empty,
 					// this class's own converter is tried next.
-					string strHTMBody = objHelper.Convert_RTF_to_HTML_UsingAspose(f_sysContactItem.RTFBody);
+					string strHTMBody = objHelper.Convert_RTF_to_HTML(f_sysContactItem.RTFBody);
 					if(string.IsNullOrEmpty(strHTMBody))
 					{
 						// This resets the flag before the second attempt, so only the outcome of

@@ -238,7 +238,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     MailManipulator mailObj = new MailManipulator();
                     // The RTF route tries the MailManipulator conversion first, then the Itenso
                     // converter. An empty result from either counts as failure.
-                    string htmlContent = mailObj.Convert_RTF_to_HTML_UsingAspose(p_sysDistListItem.RTFBody);
+                    string htmlContent = mailObj.Convert_RTF_to_HTML(p_sysDistListItem.RTFBody);
                     if (string.IsNullOrEmpty(htmlContent))
                     { rtfContainsError = false; htmlContent = ConvertRtfToHtml(p_sysDistListItem.RTFBody, out rtfContainsError); if (string.IsNullOrEmpty(htmlContent)) rtfContainsError = true; }
                     if (!rtfContainsError && !string.IsNullOrEmpty(htmlContent))
@@ -332,7 +332,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     {
                         bool rtfContainsError = false;
                         MailManipulator mailObj = new MailManipulator();
-                        string htmlContent = mailObj.Convert_RTF_to_HTML_UsingAspose(p_sysNoteItem.RTFBody);
+                        string htmlContent = mailObj.Convert_RTF_to_HTML(p_sysNoteItem.RTFBody);
                         if (string.IsNullOrEmpty(htmlContent))
                         { rtfContainsError = false; htmlContent = ConvertRtfToHtml(p_sysNoteItem.RTFBody, out rtfContainsError); if (string.IsNullOrEmpty(htmlContent)) rtfContainsError = true; }
                         if (!rtfContainsError && !string.IsNullOrEmpty(htmlContent))
@@ -426,7 +426,7 @@ namespace TORTEZA.ExchangeEwsWriter
                 {
                     bool rtfContainsError = false;
                     MailManipulator mailObj = new MailManipulator();
-                    string htmlContent = mailObj.Convert_RTF_to_HTML_UsingAspose(p_sysJournalItem.RTFBody);
+                    string htmlContent = mailObj.Convert_RTF_to_HTML(p_sysJournalItem.RTFBody);
                     if (string.IsNullOrEmpty(htmlContent))
                     { rtfContainsError = false; htmlContent = ConvertRtfToHtml(p_sysJournalItem.RTFBody, out rtfContainsError); if (string.IsNullOrEmpty(htmlContent)) rtfContainsError = true; }
                     if (!rtfContainsError && !string.IsNullOrEmpty(htmlContent))

@@ -249,7 +249,7 @@ namespace TORTEZA.ExchangeEwsWriter
                             bool bisInvalidRTF = false;
 
                             // RTF is converted in three tries: the Itenso converter first, then
-                            // the Aspose-based helper when the first result is null, then plain
+                            // the MailManipulator helper when the first result is null, then plain
                             // text taken from a RichTextBox, stored as plain text.
                             string rtfHtmlBody = ConvertRtfToHtml(p_tempMail.RTFBody, out bisInvalidRTF);
 
@@ -260,7 +260,7 @@ namespace TORTEZA.ExchangeEwsWriter
                                 bisInvalidRTF = false;
                                 MailManipulator objManipulator = new MailManipulator();
                                 
-                                rtfHtmlBody = objManipulator.Convert_RTF_to_HTML_UsingAspose(p_tempMail.RTFBody);
+                                rtfHtmlBody = objManipulator.Convert_RTF_to_HTML(p_tempMail.RTFBody);
 
                                 if (string.IsNullOrEmpty(rtfHtmlBody))
                                     bisInvalidRTF = true;

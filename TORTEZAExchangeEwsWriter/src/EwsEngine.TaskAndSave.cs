@@ -42,7 +42,7 @@ namespace TORTEZA.ExchangeEwsWriter
                     MailManipulator objMailManipulator = new MailManipulator();
                     // Two converters are tried in turn. If both give an empty string, the RTF is
                     // read into a RichTextBox and its plain text is used.
-                    string Html = objMailManipulator.Convert_RTF_to_HTML_UsingAspose(p_sysTaskItem.RTFBody);
+                    string Html = objMailManipulator.Convert_RTF_to_HTML(p_sysTaskItem.RTFBody);
                     if (string.IsNullOrEmpty(Html))
                     {
                         exception = false;

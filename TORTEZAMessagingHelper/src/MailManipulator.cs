@@ -222,7 +222,7 @@ namespace TORTEZA.MessagingHelper
             }
 
             if (!string.IsNullOrEmpty(p_objMail.RTFBody))
-                return Convert_RTF_to_HTML_UsingAspose(p_objMail.RTFBody);
+                return Convert_RTF_to_HTML(p_objMail.RTFBody);
 
             return null;
         }
@@ -275,11 +275,10 @@ namespace TORTEZA.MessagingHelper
         #region RTF
 
         /// <summary>
-        /// Converts RTF to HTML. The name is kept from when Aspose did this; Aspose is a paid package
-        /// and is not used: the work is handed on to RtfPipe. Returns null when the text is not RTF
-        /// or the conversion fails.
+        /// Converts RTF to HTML, handed on to RtfPipe. Returns null when the text is not RTF or the
+        /// conversion fails.
         /// </summary>
-        public string Convert_RTF_to_HTML_UsingAspose(string p_strRtf)
+        public string Convert_RTF_to_HTML(string p_strRtf)
         {
             try
             {
@@ -292,7 +291,7 @@ namespace TORTEZA.MessagingHelper
             }
             catch (Exception ex)
             {
-                Log("Convert_RTF_to_HTML_UsingAspose", ex);
+                Log("Convert_RTF_to_HTML", ex);
                 return null;
             }
         }
