@@ -248,7 +248,6 @@ namespace RalteVik
                                 }
                                 else
                                 {
-                                    //#16331
                                     if (isSingleTon)
                                     {
                                         f_objFolder.m_folderPath = Path.GetFileNameWithoutExtension(m_MailboxName);
@@ -271,7 +270,7 @@ namespace RalteVik
                             // failure.
                             if(Reader==RalteVik.Models.Readers.OLM)
                             {
-                                //#16237 : For demo exceeding checking
+                                // For demo exceeding checking
                                 if (RalteVik.Models.Common.IsDemoVersion)
                                 {
                                     if (m_strTempFolderId == null)
@@ -283,7 +282,7 @@ namespace RalteVik
                                         m_strTempFolderId = mailObject.m_objMailID.m_objFolderID.m_strFolderID;
                                         m_DemoCounter = 0;
                                     }
-                                    if (m_DemoCounter >= 10)//[#16237]
+                                    if (m_DemoCounter >= 10)
                                     {
                                         // Returning here still runs the outer finally, so the
                                         // temporary EML file is deleted.
@@ -423,36 +422,35 @@ namespace RalteVik
                               // and the upload succeeded.
                               if (f_isSuccessInAddingItem)
                              {
-                                 sm_counter++;//#1013
-                                 DEMO_sm_counter++;//#1587
-                                 m_DemoCounter++;//#16237
-                                 if(ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                                 sm_counter++;
+                                 DEMO_sm_counter++;
+                                 m_DemoCounter++;
+                                 if(ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                                  {
                                      // In the single-tier report, one running total of successes
                                      // across every item kind is shown.
                                      int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                      UpdateColumnStatus(totalExportedItems, m_UniqueId, 1, null);
                                  }
-                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
+                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                      UpdateColumnStatus(sm_counter, m_UniqueId, 2, null);
-                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)//#1013
+                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)
                                      UpdateColumnStatus(sm_counter, m_UniqueId, 2, null);
                              }
                              else
                              {
-                                 //DMG-44163_2016Nov10
                                  fm_counter++;
-                                 DEMO_fm_counter++;//#1587
-                                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                                 DEMO_fm_counter++;
+                                 if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                                  {
                                      // Failures are totalled across the same item kinds as the
                                      // successes.
                                      int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                      UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, mailObject.AbsoluteFilePath);
                                  }
-                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
+                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                      UpdateColumnStatus(fm_counter, m_UniqueId, 3, mailObject.AbsoluteFilePath);
-                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)//#1013
+                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)
                                      UpdateColumnStatus(fm_counter, m_UniqueId, 0,mailObject.AbsoluteFilePath
                                          );
                              }
@@ -462,22 +460,22 @@ namespace RalteVik
                         // With no resolved target folder, the item is always counted as a failed
                         // mail.
                         fm_counter++;
-                        DEMO_fm_counter++;//#1587
-                        if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                        DEMO_fm_counter++;
+                        if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
                             int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, mailObject.AbsoluteFilePath);
                         }
-                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
+                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(fm_counter, m_UniqueId, 3, mailObject.AbsoluteFilePath);
-                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)//#1013
+                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)
                             UpdateColumnStatus(fm_counter, m_UniqueId, 0, mailObject.AbsoluteFilePath);
                         
                     }
 
                     // The progress bar is driven only in the single-tier report, and only by
                     // successes.
-                    if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                    if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                     {
                         int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                         float percentage = CalculatePercentage_Filewise(totalExportedItems);
@@ -570,7 +568,7 @@ namespace RalteVik
                         // items, sharing the counter with mail.
                         if (Reader == RalteVik.Models.Readers.OLM)
                         {
-                            //#16237 : For demo exceeding checking
+                            // For demo exceeding checking
                             if (RalteVik.Models.Common.IsDemoVersion)
                             {
                                 if (m_strTempFolderId == null)
@@ -582,7 +580,7 @@ namespace RalteVik
                                     m_strTempFolderId = calendarObject.Appointment_ID.m_objFolderID.m_strFolderID;
                                     m_DemoCounter = 0;
                                 }
-                                if (m_DemoCounter >= 10)//[#16237]
+                                if (m_DemoCounter >= 10)
                                 {
                                     return;
                                 }
@@ -636,55 +634,55 @@ namespace RalteVik
                         
                         if (f_isSuccessInAddingItem)
                         {
-                                scal_counter++;//#1013
-                                DEMO_scal_counter++;//#1587
+                                scal_counter++;
+                                DEMO_scal_counter++;
                                 // This shares the per-folder demo counter, so mail and calendar
                                 // items from one folder count toward the same limit.
-                                m_DemoCounter++;//#16237
-                                if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                                m_DemoCounter++;
+                                if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                                 {
                                     int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                                     UpdateColumnStatus(totalExportedItems, m_UniqueId, 1, null);
                                 }
-                                else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
+                                else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                     UpdateColumnStatus(scal_counter, m_UniqueId, 2, null);
-                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)//#1013
+                                 else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)
                                   UpdateColumnStatus(scal_counter, m_UniqueId, 4, null);
                         }
                         else
                         {
                             fcal_counter++;
-                            DEMO_fcal_counter++;//#1587
-                            if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                            DEMO_fcal_counter++;
+                            if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                             {
                                 int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                                 UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, calendarObject.AbsoluteFilePath);
                             }
-                            else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
+                            else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                                 UpdateColumnStatus(fcal_counter, m_UniqueId, 3, calendarObject.AbsoluteFilePath);
-                            else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)//#1013
+                            else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)
                                 UpdateColumnStatus(fcal_counter, m_UniqueId, 0, calendarObject.AbsoluteFilePath);
                         }
                     }
                     else
                     {
                         fcal_counter++;
-                        DEMO_fcal_counter++;//#1587
-                        if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                        DEMO_fcal_counter++;
+                        if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                         {
                             int totalExportedItems = fm_counter + fcal_counter + fcontc_counter + ftsk_counter + fjournl_counter + fnotes_counter;
                             UpdateColumnStatus(totalExportedItems, m_UniqueId, 2, calendarObject.AbsoluteFilePath);
                         }
-                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)//#1013
+                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.DualTierInfo)
                             UpdateColumnStatus(fcal_counter, m_UniqueId, 3, calendarObject.AbsoluteFilePath);
-                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)//#1013
+                        else if (ApplicationSettingInfo.ReportTypeInfo == ReportType.Complete)
                             UpdateColumnStatus(fcal_counter, m_UniqueId, 0, calendarObject.AbsoluteFilePath);
                     }
                 }
 
                 // The progress update and the second demo check run even when the first demo check
                 // stopped the export.
-                if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)//#1013
+                if (ApplicationSettingInfo.ReportTypeInfo == ReportType.SingleTier)
                 {
                     int totalExportedItems = sm_counter + scal_counter + scontc_counter + stsk_counter + sjournl_counter + snotes_counter;
                     float percentage = CalculatePercentage_Filewise(totalExportedItems);

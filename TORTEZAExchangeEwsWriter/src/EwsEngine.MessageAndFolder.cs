@@ -283,14 +283,12 @@ namespace TORTEZA.ExchangeEwsWriter
                     {
                         if (p_tempMail.Body != null && p_tempMail.Body != "")
                             f_tempMessage.Body = new Body(regEx.Replace(p_tempMail.Body, replacement), BodyType.PlainText);
-                            // Fix for Defect#9675 - Start
 
                         if ((!string.IsNullOrEmpty(p_tempMail.Body)) && (f_tempMessage.Body.Text.Contains("\uFFFE")))
                         {
                             f_tempMessage.Body.Text = f_tempMessage.Body.Text.Replace("\uFFFE", "");
                         }
 
-                            // Fix for Defect#9675 - End
                     }
 
                     // Only 0 to 2 are mapped (0 Low, 1 Normal, 2 High). Any other value leaves the
