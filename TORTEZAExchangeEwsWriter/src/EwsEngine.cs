@@ -289,10 +289,10 @@ namespace TORTEZA.ExchangeEwsWriter
             string f_userSAM = p_ExchangeUserCredentials.SamAccountName;
             string username = p_ExchangeUserCredentials.UserAdmin.UserName;
             string password = p_ExchangeUserCredentials.UserAdmin.Password;
-            string exchServerIP = p_ExchangeUserCredentials.ExchangeActDirIP;
+            string actDirIP = p_ExchangeUserCredentials.ExchangeActDirIP;
 
             string ldapLink = "LDAP://";
-            ldapLink += exchServerIP;
+            ldapLink += actDirIP;
 
             try
             {
