@@ -11,9 +11,6 @@ using TORTEZA.Writer.MailboxWriter;
 #endregion
 
 
-using SubjectHashInfo =
-    System.Collections.Generic.Dictionary<TORTEZA.SysMessagingItems.GenericItemID, TORTEZA.SysMessagingItems.GenericMessageItem>
-   ;
 using Thread = System.Threading.Thread;
 using CreateParams = TORTEZA.Writer.CreateParams;
 using System.Windows.Forms.VisualStyles;
